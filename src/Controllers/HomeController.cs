@@ -35,8 +35,8 @@ namespace ParkingSystem.Controllers
             }
             else
             {
-                // Sends the request to the LogIn action on this same controller.
-                return RedirectToAction("LogIn");
+                // Sends the request to the login page.
+                return RedirectToAction("LogIn", "UserLogin");
             }
         }
         string strconnect = ConfigurationManager.ConnectionStrings["DBConnection"].ToString();

@@ -1,0 +1,16 @@
+// Helpers for the pages that fill their drop-downs from the portal's JSON actions.
+function getJson(url, data, done) {
+    fetch(url, {
+        method: 'POST',
+        headers: { 'Content-Type': 'application/x-www-form-urlencoded' },
+        body: new URLSearchParams(data || {}),
+        credentials: 'same-origin'
+    }).then(function (r) { return r.json(); }).then(done);
+}
+
+function fillSelect(select, items, valueKey, textKey, placeholder) {
+    select = typeof select === 'string' ? document.getElementById(select) : select;
+    select.innerHTML = '';
+    if (placeholder) select.add(new Option(placeholder, placeholder));
+    (items || []).forEach(function (item) { select.add(new Option(item[textKey], item[valueKey])); });
+}

@@ -1,0 +1,72 @@
+using System.Net;
+using System.Text.RegularExpressions;
+
+namespace ParkingSystem.Tests
+{
+    /// <summary>
+    /// A browser-like client of the started portal: one cookie jar (the session), form posts,
+    /// redirects followed.
+    /// </summary>
+    public class Portal
+    {
+        public const string AdminEmail = "admin@parking.local";
+        public const string AdminPassword = "Admin@123";
+        public static readonly string BaseUrl = Environment.GetEnvironmentVariable("PORTAL_URL") ?? "http://127.0.0.1:8080/";
+
+        readonly HttpClient client;
+
+        public Portal()
+        {
+            client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() })
+            {
+                BaseAddress = new Uri(BaseUrl),
+                Timeout = TimeSpan.FromSeconds(120)
+            };
+        }
+
+        /// <summary>The path the last response came from, after redirects.</summary>
+        public string LastPath { get; private set; }
+        public HttpStatusCode LastStatus { get; private set; }
+
+        public async Task<string> Get(string path)
+        {
+            return await Read(await client.GetAsync(path));
+        }
+
+        public async Task<string> Post(string path, params (string, string)[] fields)
+        {
+            var form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
+            return await Read(await client.PostAsync(path, form));
+        }
+
+        async Task<string> Read(HttpResponseMessage response)
+        {
+            LastStatus = response.StatusCode;
+            LastPath = response.RequestMessage.RequestUri.AbsolutePath;
+            return await response.Content.ReadAsStringAsync();
+        }
+
+        public async Task<string> LogIn(string email, string password)
+        {
+            return await Post("UserLogin/LogIn", ("Email", email), ("Password", password));
+        }
+
+        public static async Task<Portal> Admin()
+        {
+            var portal = new Portal();
+            await portal.LogIn(AdminEmail, AdminPassword);
+            return portal;
+        }
+
+        /// <summary>A name no earlier run has used, so that tests can run against a kept database.</summary>
+        public static string Unique(string prefix)
+        {
+            return prefix + DateTime.UtcNow.ToString("MMddHHmmssfff") + Random.Shared.Next(100, 999);
+        }
+
+        public static string Text(string html)
+        {
+            return WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]+>", " "));
+        }
+    }
+}
