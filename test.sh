@@ -5,8 +5,7 @@ cd "$(dirname "$0")"
 dotnet test tests/ParkingSystem.Tests --logger "console;verbosity=normal" 2>&1 | tee .run/test.log
 rc=${PIPESTATUS[0]}
 ./stop.sh
-summary=$(grep -E 'Failed: +[0-9]+, Passed: +[0-9]+' .run/test.log | tail -1)
-passed=$(echo "$summary" | sed -E 's/.*Passed: +([0-9]+).*/\1/')
-failed=$(echo "$summary" | sed -E 's/.*Failed: +([0-9]+).*/\1/')
+passed=$(grep -E '^ +Passed: +[0-9]+$' .run/test.log | tail -1 | grep -oE '[0-9]+')
+failed=$(grep -E '^ +Failed: +[0-9]+$' .run/test.log | tail -1 | grep -oE '[0-9]+')
 echo "${passed:-0} passed, ${failed:-0} failed"
 exit $rc

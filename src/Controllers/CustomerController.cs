@@ -193,7 +193,7 @@ namespace ParkingSystem.Controllers
         {
             try
             {
-                if (!ModelState.IsValid)
+                if (ModelState.IsValid)
                 {
                     if (customer.CustType == "Select Customer Type")
                     {

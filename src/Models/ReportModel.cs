@@ -1,6 +1,10 @@
+using System;
 using System.ComponentModel.DataAnnotations;
 using System.Configuration;
+using System.Data;
 using System.Data.SqlClient;
+using System.Net;
+using System.Net.Mail;
 using System.Web;
 
 namespace ParkingSystem.Models
@@ -172,16 +176,57 @@ namespace ParkingSystem.Models
         string meassage;
 
         /// <summary>
-        /// Opens a connection and reads VH1.Email, then returns the message field, which holds its
-        /// default null.
+        /// Mails the vehicle report (SP_GetVehicleReports with VH1's filters; none gives every
+        /// row) to VH1.Email through the SMTP account of SP_GetEmailCreadential, and returns the
+        /// message shown to the user.
         /// </summary>
         public string SendEmail1(VehicleReport VH1, string Username, string sitename, string designation)
         {
             using (SqlConnection con = new SqlConnection(strconnect))
             {
                 con.Open();
-                string additionalInfo = VH1.Email;
-           }
+                SqlCommand cmd = new SqlCommand("SP_GetVehicleReports", con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@SearchBySiteName", VH1.SiteName);
+                cmd.Parameters.AddWithValue("@SearchVehicleType", VH1.Vehicle_Type);
+                cmd.Parameters.AddWithValue("@VehicleNumber", VH1.Vehicle_Number);
+                cmd.Parameters.AddWithValue("@SearchByDate", VH1.Date);
+                DataTable report = new DataTable();
+                new SqlDataAdapter(cmd).Fill(report);
+
+                SqlCommand credCmd = new SqlCommand("SP_GetEmailCreadential", con);
+                credCmd.CommandType = CommandType.StoredProcedure;
+                DataTable cred = new DataTable();
+                new SqlDataAdapter(credCmd).Fill(cred);
+                con.Close();
+
+                string msg = "Hello,<br />Vehicle report sent by " + HttpUtility.HtmlEncode(Username) + " (" + HttpUtility.HtmlEncode(designation) + ", " + HttpUtility.HtmlEncode(sitename) + ").<br /><br />";
+                msg += "<table border=\"1\"><tr><th>Site</th><th>Vehicle Number</th><th>Vehicle Type</th><th>Charge Type</th><th>In Time</th><th>Out Time</th><th>Amount</th></tr>";
+                foreach (DataRow row in report.Rows)
+                {
+                    msg += "<tr>";
+                    foreach (string column in new[] { "Site_Name", "Vehicle_No", "Vehicles_Type", "SiteTypename", "InTime", "OutTime", "ParkingAmount" })
+                    {
+                        msg += "<td>" + HttpUtility.HtmlEncode(Convert.ToString(row[column])) + "</td>";
+                    }
+                    msg += "</tr>";
+                }
+                msg += "</table><br />Thanks & Regards.";
+
+                MailMessage mailMessage = new MailMessage();
+                mailMessage.From = new MailAddress(cred.Rows[0]["UserEmail_ID"].ToString());
+                mailMessage.To.Add(VH1.Email);
+                mailMessage.Subject = "Vehicle Report";
+                mailMessage.IsBodyHtml = true;
+                mailMessage.Body = msg;
+                SmtpClient client = new SmtpClient();
+                client.Host = cred.Rows[0]["Host"].ToString();
+                client.Port = Convert.ToInt32(cred.Rows[0]["PortNumber"].ToString());
+                client.DeliveryMethod = SmtpDeliveryMethod.Network;
+                client.Credentials = new NetworkCredential(cred.Rows[0]["UserEmail_ID"].ToString(), cred.Rows[0]["Password"].ToString());
+                client.Send(mailMessage);
+                meassage = "Vehicle Report Mail Sent Successfully";
+            }
             return meassage;
         }
     }

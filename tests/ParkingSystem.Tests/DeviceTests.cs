@@ -1,0 +1,171 @@
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ParkingSystem.Tests
+{
+    /// <summary>
+    /// Devices (Device/*) and their allocation to users at sites (Employee/DeviceEmpAllocation and
+    /// the JSON actions its script calls, Employee/ViewAllocationDevice, Employee/DeAllocateDevice).
+    /// </summary>
+    public class DeviceTests
+    {
+        static string Message(string html)
+        {
+            var m = Regex.Match(html, "<p class=\"message\">([^<]*)</p>");
+            return m.Success ? m.Groups[1].Value.Trim() : null;
+        }
+
+        /// <summary>Adds a site through Site/AddSite and returns its name and id.</summary>
+        internal static async Task<(string Name, string Id)> NewSite(Portal portal)
+        {
+            var name = Portal.Unique("DevSite");
+            var html = await portal.Post("Site/AddSite", ("Site_Name", name), ("Site_Type", "FlatRate"),
+                ("SiteContactNumber", "9876543210"), ("GSTNumber", "27ABCDE1234F1Z5"), ("Address", "1 Main Road"),
+                ("StartDate", "01/15/2025"));
+            Assert.Equal("Site Details Save Successfully", Message(html));
+            var list = await portal.Get("Site/ViewSite");
+            var id = Regex.Match(list, @"<td>(\d+)</td>\s*<td>" + Regex.Escape(name) + "</td>").Groups[1].Value;
+            Assert.NotEqual("", id);
+            return (name, id);
+        }
+
+        /// <summary>Adds an operator through Employee/AddEmployee, allocates the site and returns the user id.</summary>
+        internal static async Task<string> NewOperatorAt(Portal portal, string siteId)
+        {
+            var email = Portal.Unique("devop") + "@test.local";
+            var html = await portal.Post("Employee/AddEmployee", ("User_Name", "Operator " + email), ("Email_Id", email),
+                ("Mobile_No", "9876543210"), ("Document", "ID card"), ("Designation", "Operator"),
+                ("Emp_Birth_Date", "01/01/1990"), ("Gender", "Male"), ("Address", "Street 2"), ("Description", "test"));
+            Assert.Equal("User Details Save Successfully", Message(html));
+            var users = await portal.Get("Employee/DeviceEmpAllocation");
+            var id = Regex.Match(users, @"<td>(\d+)</td><td>[^<]*</td><td>[^<]*</td><td>" + Regex.Escape(email) + "</td>").Groups[1].Value;
+            Assert.NotEqual("", id);
+            Assert.Equal("\"UserAllocationSite\"", await portal.Post("Employee/AllocateEmpSite", ("User_ID", id), ("Name", siteId)));
+            return id;
+        }
+
+        internal static (string, string)[] DeviceForm(string site, string imei, string name = "Handheld")
+        {
+            return new[] { ("SiteName", site), ("DeviceName", name), ("ModelName", "HX-1"), ("SerialNumber", "SN" + imei),
+                ("UniqueIdentificationNo", "U" + imei), ("Companyname", "Acme"), ("Device_IMEI", imei),
+                ("MobileNumber", "9876543210"), ("SIM1number", "8991"), ("Description", "test device") };
+        }
+
+        /// <summary>Adds a device at the site and returns its IMEI and id.</summary>
+        internal static async Task<(string Imei, string Id)> NewDevice(Portal portal, string site)
+        {
+            var imei = Portal.Unique("IMEI");
+            Assert.Equal("Device Details Save Successfully", Message(await portal.Post("Device/AddDevice", DeviceForm(site, imei))));
+            var id = await DeviceId(portal, imei);
+            Assert.NotNull(id);
+            return (imei, id);
+        }
+
+        static async Task<string> DeviceId(Portal portal, string imei)
+        {
+            var m = Regex.Match(await portal.Get("Device/ViewDevice"), @"<td>(\d+)</td><td>[^<]*</td><td>[^<]*</td><td>" + Regex.Escape(imei) + "</td>");
+            return m.Success ? m.Groups[1].Value : null;
+        }
+
+        static string Row(string html, string cell)
+        {
+            return Regex.Match(html, @"<tr>((?:(?!</tr>).)*<td>" + Regex.Escape(cell) + "</td>(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline).Groups[1].Value;
+        }
+
+        static async Task<string> Allocate(Portal portal, string site, string deviceId, string userId)
+        {
+            return JsonSerializer.Deserialize<string>(await portal.Post("Employee/DeviceAllocate", ("Site", site), ("Deviceid", deviceId), ("Userid", userId)));
+        }
+
+        [Fact]
+        public async Task DeviceIsAddedListedEditedAndDeleted()
+        {
+            var portal = await Portal.Admin();
+            var (site, _) = await NewSite(portal);
+            var (imei, id) = await NewDevice(portal, site);
+
+            var list = await portal.Get("Device/ViewDevice");
+            var row = Row(list, imei);
+            Assert.Contains("<td>" + site + "</td>", row);
+            Assert.Contains("<td>Active</td>", row);
+            Assert.Contains("/Device/EditDevice/" + id, row);
+            var counts = Regex.Match(list, @"class=""total"">(\d+)<.*class=""active"">(\d+)<.*class=""inactive"">(\d+)<", RegexOptions.Singleline);
+            Assert.Equal(int.Parse(counts.Groups[1].Value), int.Parse(counts.Groups[2].Value) + int.Parse(counts.Groups[3].Value));
+
+            var edit = await portal.Get("Device/EditDevice/" + id);
+            Assert.Contains("value=\"" + imei + "\"", edit);
+            var form = DeviceForm(site, imei, "Renamed handheld").Append(("Status", "False")).ToArray();
+            list = await portal.Post("Device/EditDevice/" + id, form);
+            Assert.Equal("/Device/ViewDevice", portal.LastPath);
+            row = Row(list, imei);
+            Assert.Contains("<td>Renamed handheld</td>", row);
+            Assert.Contains("<td>Inactive</td>", row);
+
+            await portal.Get("Device/DeleteDevice/" + id);
+            Assert.Equal("/Device/ViewDevice", portal.LastPath);
+            Assert.Null(await DeviceId(portal, imei));
+        }
+
+        [Fact]
+        public async Task AddDeviceRejectsThePlaceholderSiteAndADuplicateImei()
+        {
+            var portal = await Portal.Admin();
+            var (site, _) = await NewSite(portal);
+            var (imei, _) = await NewDevice(portal, site);
+
+            Assert.Equal("Please Select Site and Type For Device Allocation",
+                Message(await portal.Post("Device/AddDevice", DeviceForm("Please Select Site", Portal.Unique("IMEI")))));
+            Assert.Equal("Device Details Details already Available",
+                Message(await portal.Post("Device/AddDevice", DeviceForm(site, imei))));
+        }
+
+        [Fact]
+        public async Task DeviceIsAllocatedToAUserAtASiteAndDeallocated()
+        {
+            var portal = await Portal.Admin();
+            var (site, siteId) = await NewSite(portal);
+            var userId = await NewOperatorAt(portal, siteId);
+            var (imei, deviceId) = await NewDevice(portal, site);
+
+            // What the allocation page's script asks for.
+            Assert.Contains("\"User_ID\":" + userId, await portal.Post("Employee/GetbyEmpID", ("ID", userId)));
+            Assert.Contains("\"ID\":" + siteId + ",\"Name\":\"" + site + "\"",
+                await portal.Get("Employee/BindAllotedsite?ID=" + userId));
+            Assert.Contains("\"DeviceID\":" + deviceId + ",\"DeviceNumber\":\"" + imei + "\"",
+                await portal.Post("Employee/BindDeviceBySite", ("Sitename", site)));
+
+            Assert.Equal("Device Allocated Successfully", await Allocate(portal, site, deviceId, userId));
+            Assert.DoesNotContain("\"DeviceID\":" + deviceId + ",", await portal.Post("Employee/BindDeviceBySite", ("Sitename", site)));
+
+            var row = Row(await portal.Get("Employee/ViewAllocationDevice"), imei);
+            Assert.Contains("<td>Allocated</td>", row);
+            var link = Regex.Match(row, "href=\"([^\"]*DeAllocateDevice[^\"]*)\"").Groups[1].Value.Replace("&amp;", "&");
+            Assert.Equal("/Employee/DeAllocateDevice?empid=" + userId + "&Siteid1=" + siteId + "&deviceid1=" + deviceId, link);
+
+            var list = await portal.Get(link.TrimStart('/'));
+            Assert.Equal("/Employee/ViewAllocationDevice", portal.LastPath);
+            row = Row(list, imei);
+            Assert.Contains("<td>De-allocated</td>", row);
+            Assert.DoesNotContain("DeAllocateDevice", row);
+            Assert.Contains("\"DeviceID\":" + deviceId + ",", await portal.Post("Employee/BindDeviceBySite", ("Sitename", site)));
+        }
+
+        [Fact]
+        public async Task AllocationAsksForADeviceAndRefusesASecondDeviceAtTheSameSite()
+        {
+            var portal = await Portal.Admin();
+            var (site, siteId) = await NewSite(portal);
+            var userId = await NewOperatorAt(portal, siteId);
+            var (_, first) = await NewDevice(portal, site);
+            var (_, second) = await NewDevice(portal, site);
+
+            Assert.Equal("Select Device", await Allocate(portal, site, "0", userId));
+            Assert.Equal("Device Allocated Successfully", await Allocate(portal, site, first, userId));
+            Assert.Equal("Device Assigned Already To User", await Allocate(portal, site, second, userId));
+
+            await portal.Get($"Employee/DeAllocateDevice?empid={userId}&Siteid1={siteId}&deviceid1={first}");
+            Assert.Equal("Device Allocated Successfully", await Allocate(portal, site, second, userId));
+        }
+    }
+}
