@@ -26,6 +26,19 @@ namespace ParkingSystem.Tests
             Assert.Equal("/", portal.LastPath);
         }
 
+        [Fact]
+        public async Task FailedSaveIsStoredInTheErrorLog()
+        {
+            var portal = await Portal.Admin();
+            var since = Convert.ToDateTime(Database.Scalar("SELECT NOW(3)"));
+            var name = Portal.Unique("errsite");
+            await portal.Post("Site/AddSite", SitesUsers.SiteForm(name, ("StartDate", "not-a-date")));
+            var logged = Database.Scalar("SELECT COUNT(*) FROM ErrorLog WHERE CreatedDate >= @since AND CreatedBy = @user AND Method LIKE '%AddSite%'",
+                ("@since", since), ("@user", "Administrator"));
+            Assert.True(Convert.ToInt32(logged) > 0);
+            Assert.Null(Database.Scalar("SELECT Site_ID FROM Site WHERE Site_Name = @name", ("@name", name)));
+        }
+
         [Theory]
         [InlineData("Home/About", "Your application description page.")]
         [InlineData("Home/Contact", "Your contact page.")]
