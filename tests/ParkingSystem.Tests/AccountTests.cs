@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -6,49 +5,20 @@ namespace ParkingSystem.Tests
 {
     /// <summary>
     /// Forgotten password (code by e-mail), reset with the code, change password. Each test signs
-    /// up its own operator (a site, the user and the allocation, written to the database), reads
-    /// the mailed code from the SMTP server's log and works through the portal's forms.
+    /// up its own operator through the Admin's forms (a site, the user and the allocation), reads
+    /// the mailed password and code from the SMTP server's log and works through the portal's forms.
     /// </summary>
     public class AccountTests
     {
-        static readonly string Root = FindRoot();
-
-        static string FindRoot()
+        /// <summary>An active operator with a site, made through the Admin's forms, and his mailed password.</summary>
+        static async Task<(string Email, string Password)> NewOperator()
         {
-            var env = Environment.GetEnvironmentVariable("REPO_ROOT");
-            if (!string.IsNullOrEmpty(env)) return env;
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "db", "schema.sql"))) dir = dir.Parent;
-            return dir.FullName;
-        }
-
-        static void Sql(string sql)
-        {
-            var start = new ProcessStartInfo("mariadb", "--no-defaults -uroot -S " + Path.Combine(Root, ".run", "mysql.sock") + " ParkingSystem")
-            {
-                RedirectStandardInput = true,
-                RedirectStandardError = true
-            };
-            using var process = Process.Start(start);
-            process.StandardInput.Write(sql);
-            process.StandardInput.Close();
-            var error = process.StandardError.ReadToEnd();
-            process.WaitForExit();
-            Assert.True(process.ExitCode == 0, error);
-        }
-
-        /// <summary>An active operator with a site, who can log in with the returned password.</summary>
-        static (string Email, string Password) NewOperator()
-        {
+            var admin = await Portal.Admin();
             var name = Portal.Unique("acct");
             var email = name + "@test.local";
-            var password = "Pw" + name;
-            Sql($@"INSERT INTO Site (Site_Name, CreatedBy) VALUES ('{name} site', 'AccountTests');
-                   SET @site = LAST_INSERT_ID();
-                   INSERT INTO Employee (User_Name, Email_ID, UserLogInID, Password, User_Type, Birth_Date, CreatedBy)
-                   VALUES ('{name}', '{email}', '{email}', '{password}', 'Operator', '1990-01-01', 'AccountTests');
-                   INSERT INTO SiteAllocation (User_ID, Site_ID, CreatedBy) VALUES (LAST_INSERT_ID(), @site, 'AccountTests');");
-            return (email, password);
+            var site = await SitesUsers.AddSite(admin, name + " site");
+            await SitesUsers.Allocate(admin, await SitesUsers.AddUser(admin, name), site);
+            return (email, Portal.MailedPassword(email));
         }
 
         static async Task<bool> LogsIn(string email, string password)
@@ -60,8 +30,7 @@ namespace ParkingSystem.Tests
         /// <summary>The code in the last mail the SMTP server logged for this address.</summary>
         static string MailedCode(string email)
         {
-            var log = File.ReadAllText(Path.Combine(Root, ".run", "smtp.log"));
-            var codes = Regex.Matches(log, "Your Signin EmailId is: " + Regex.Escape(email) + "<br />Your Code string:([A-Z]{8})");
+            var codes = Regex.Matches(Portal.MailLog(), "Your Signin EmailId is: " + Regex.Escape(email) + "<br />Your Code string:([A-Z]{8})");
             Assert.NotEmpty(codes);
             return codes[^1].Groups[1].Value;
         }
@@ -76,7 +45,7 @@ namespace ParkingSystem.Tests
         [Fact]
         public async Task ForgottenPasswordIsResetWithTheMailedCode()
         {
-            var (email, oldPassword) = NewOperator();
+            var (email, oldPassword) = await NewOperator();
             var code = await MailCode(email);
 
             var html = await new Portal().Post("UserLogin/ResetPassword",
@@ -90,7 +59,7 @@ namespace ParkingSystem.Tests
         [Fact]
         public async Task ResetWithAWrongCodeOrUnequalPasswordsKeepsThePassword()
         {
-            var (email, password) = NewOperator();
+            var (email, password) = await NewOperator();
             var code = await MailCode(email);
             var portal = new Portal();
 
@@ -108,7 +77,7 @@ namespace ParkingSystem.Tests
         [Fact]
         public async Task SignedInUserChangesPassword()
         {
-            var (email, password) = NewOperator();
+            var (email, password) = await NewOperator();
             var portal = new Portal();
             await portal.LogIn(email, password);
 

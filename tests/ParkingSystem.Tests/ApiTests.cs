@@ -20,34 +20,18 @@ namespace ParkingSystem.Tests
             Name = Portal.Unique("api");
             SiteName = Name + " site";
             Email = Name + "@test.local";
-            Imei = "IMEI" + Name;
             Car = Name + "car";
             Bike = Name + "bike";
             Prefix = "R" + Name;
             var admin = await Portal.Admin();
 
-            Assert.Contains("Site Details Save Successfully", await admin.Post("Site/AddSite", ("Site_Name", SiteName),
-                ("Site_Type", "ProRate"), ("SiteContactNumber", "9876543210"), ("GSTNumber", "22AAAAA0000A1Z5"),
-                ("Address", "1 Gate Road"), ("Description", "api"), ("StartDate", "01/01/2025")));
-            using (var sites = JsonDocument.Parse(await admin.Get("ReceiptNo/BindSite")))
-                SiteId = sites.RootElement.EnumerateArray().First(s => s.GetProperty("SiteName").GetString() == SiteName)
-                    .GetProperty("Site_ID").GetInt32().ToString();
-
-            Assert.Contains("User Details Save Successfully", await admin.Post("Employee/AddEmployee", ("User_Name", Name + " op"),
-                ("Email_Id", Email), ("Mobile_No", "9876543210"), ("Designation", "Operator"), ("Document", "doc"),
-                ("Emp_Birth_Date", "01/01/1990"), ("Gender", "Male"), ("Address", "a"), ("Description", "d")));
-            UserId = Regex.Match(await admin.Get("Employee/ViewEmployee"),
-                @"<td>(\d+)</td>\s*<td>[^<]*</td>\s*<td>" + Regex.Escape(Email) + "</td>").Groups[1].Value;
-            await admin.Post("Employee/AllocateEmpSite", ("User_ID", UserId), ("Name", SiteId));
-            Password = await MailedPassword(Email);
-
-            Assert.Contains("Device Details Save Successfully", await admin.Post("Device/AddDevice", ("SiteName", SiteName),
-                ("DeviceName", Name + " dev"), ("ModelName", "M"), ("SerialNumber", "S" + Name), ("UniqueIdentificationNo", "U" + Name),
-                ("Companyname", "C"), ("Device_IMEI", Imei), ("MobileNumber", "9876543210"), ("SIM1number", "1"), ("Description", "d")));
-            using (var devices = JsonDocument.Parse(await admin.Get("Employee/BindDeviceBySite?Sitename=" + Uri.EscapeDataString(SiteName))))
-                DeviceId = devices.RootElement[0].GetProperty("DeviceID").GetInt32().ToString();
-            Assert.Contains("Device Allocated Successfully", await admin.Get("Employee/DeviceAllocate?Site=" + Uri.EscapeDataString(SiteName)
-                + "&Deviceid=" + DeviceId + "&Userid=" + UserId));
+            var siteId = await SitesUsers.AddSite(admin, SiteName, ("Site_Type", "ProRate"));
+            var userId = await SitesUsers.AddUser(admin, Name);
+            await SitesUsers.Allocate(admin, userId, siteId);
+            (SiteId, UserId) = (siteId.ToString(), userId.ToString());
+            Password = Portal.MailedPassword(Email);
+            (Imei, DeviceId) = await DeviceTests.NewDevice(admin, SiteName);
+            Assert.Equal("Device Allocated Successfully", await DeviceTests.Allocate(admin, SiteName, DeviceId, UserId));
 
             // The car pays from the first minute, the bike parks an hour free.
             foreach (var (type, free) in new[] { (Car, "0"), (Bike, "60") })
@@ -68,20 +52,6 @@ namespace ParkingSystem.Tests
         }
 
         public Task DisposeAsync() => Task.CompletedTask;
-
-        static async Task<string> MailedPassword(string email)
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "db", "schema.sql"))) dir = dir.Parent;
-            var log = Path.Combine(Environment.GetEnvironmentVariable("REPO_ROOT") ?? dir.FullName, ".run", "smtp.log");
-            for (int i = 0; i < 20; i++)
-            {
-                var match = Regex.Match(File.ReadAllText(log), "Your Login Id  is: " + Regex.Escape(email) + "<br /><br />Your Password is: (\\S+) ");
-                if (match.Success) return match.Groups[1].Value;
-                await Task.Delay(500);
-            }
-            throw new Exception("No allocation mail for " + email);
-        }
     }
 
     /// <summary>

@@ -7,25 +7,16 @@ namespace ParkingSystem.Tests
     /// What a customer entry needs, made through the portal's forms as the Admin would: a flat-rate
     /// site with a vehicle type and its rate (40.00), an operator allocated to the site (password
     /// read from the welcome mail in the SMTP log) and, if asked, a device allocated to the operator.
+    /// The site, user and device steps are those of SitesUsers and DeviceTests.
     /// </summary>
     public class CustomerSetup
     {
         public Portal Admin, User;
         public string Name, Site, VehicleType, Email;
+        public int SiteId;
 
         /// <summary>A vehicle number of this setup (18 characters; the column holds 20).</summary>
         public string Vehicle(int n) => "K" + n + Regex.Replace(Name, "\\D", "");
-
-        static readonly string SmtpLog = FindSmtpLog();
-
-        static string FindSmtpLog()
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "db", "schema.sql"))) dir = dir.Parent;
-            return Path.Combine(dir.FullName, ".run", "smtp.log");
-        }
-
-        public static string Mail() => File.ReadAllText(SmtpLog);
 
         /// <summary>The page's text with its white space collapsed.</summary>
         public static string Text(string html) => Regex.Replace(Portal.Text(html), "\\s+", " ");
@@ -40,30 +31,21 @@ namespace ParkingSystem.Tests
             s.Email = s.Name + "@test.local";
             var admin = s.Admin;
 
-            Saved(await admin.Post("Site/AddSite", ("Site_Name", s.Site), ("Site_Type", "FlatRate"), ("SiteContactNumber", "9876543210"),
-                ("GSTNumber", "29ABCDE1234F1Z5"), ("Address", "1 Main Road"), ("StartDate", "01/01/2026")), "Site Details Save Successfully");
+            s.SiteId = await SitesUsers.AddSite(admin, s.Site);
             Saved(await admin.Post("VehicleType/AddVehicleType", ("Vehicles_Type", s.VehicleType)), "VehicleType Details Save Successfully");
             Saved(await admin.Post("Rate/AddRate", ("SiteName", s.Site), ("SiteType", "FlatRate"), ("Vehicle_Type", s.VehicleType),
                 ("RateAmounts", "40"), ("FreeMinute", "10")), "Flat Rate Details Save Successfully");
-            Saved(await admin.Post("Employee/AddEmployee", ("User_Name", s.Name), ("Email_Id", s.Email), ("Mobile_No", "9876543210"),
-                ("Designation", designation), ("Emp_Birth_Date", "01/01/1990"), ("Gender", "Male"), ("Address", "2 Side Street")), "User Details Save Successfully");
-
-            var userId = Regex.Match(await admin.Get("Employee/ViewEmployee"), "<td>" + Regex.Escape(s.Name) + "</td>[\\s\\S]*?EditEmployee/(\\d+)").Groups[1].Value;
-            var siteId = Regex.Match(await admin.Get("Employee/UserAllocationSite"), "value=\"(\\d+)\" /> " + Regex.Escape(s.Site) + "<").Groups[1].Value;
-            Assert.Contains("UserAllocationSite", await admin.Post("Employee/AllocateEmpSite", ("User_ID", userId), ("Name", siteId)));
+            var userId = await SitesUsers.AddUser(admin, s.Name, designation);
+            await SitesUsers.Allocate(admin, userId, s.SiteId);
 
             if (device)
             {
-                var imei = "IMEI" + s.Name;
-                Saved(await admin.Post("Device/AddDevice", ("SiteName", s.Site), ("DeviceName", s.Name + " dev"), ("ModelName", "M1"),
-                    ("SerialNumber", "SN" + s.Name), ("Device_IMEI", imei), ("MobileNumber", "9876543210")), "Device Details Save Successfully");
-                var deviceId = Regex.Match(await admin.Post("Employee/BindDeviceBySite", ("Sitename", s.Site)), "\"DeviceID\":(\\d+),\"DeviceNumber\":\"" + imei + "\"").Groups[1].Value;
-                Assert.Contains("Device Allocated Successfully", await admin.Post("Employee/DeviceAllocate", ("Site", s.Site), ("Deviceid", deviceId), ("Userid", userId)));
+                var (_, deviceId) = await DeviceTests.NewDevice(admin, s.Site, s.Name + " dev");
+                Assert.Equal("Device Allocated Successfully", await DeviceTests.Allocate(admin, s.Site, deviceId, userId.ToString()));
             }
 
-            var password = Regex.Match(Mail(), "Your Login Id  is: " + Regex.Escape(s.Email) + "<br /><br />Your Password is: (\\S+) ").Groups[1].Value;
-            s.User = new Portal();
-            Assert.Contains("/UserLogin/LogOut", await s.User.LogIn(s.Email, password));
+            s.User = await SitesUsers.LogIn(s.Email, Portal.MailedPassword(s.Email));
+            Assert.NotNull(s.User);
             return s;
         }
 

@@ -53,10 +53,10 @@ namespace ParkingSystem.Tests
         }
 
         /// <summary>Adds a device at the site and returns its IMEI and id.</summary>
-        internal static async Task<(string Imei, string Id)> NewDevice(Portal portal, string site)
+        internal static async Task<(string Imei, string Id)> NewDevice(Portal portal, string site, string name = "Handheld")
         {
             var imei = Portal.Unique("IMEI");
-            Assert.Equal("Device Details Save Successfully", Message(await portal.Post("Device/AddDevice", DeviceForm(site, imei))));
+            Assert.Equal("Device Details Save Successfully", Message(await portal.Post("Device/AddDevice", DeviceForm(site, imei, name))));
             var id = await DeviceId(portal, imei);
             Assert.NotNull(id);
             return (imei, id);
@@ -73,7 +73,8 @@ namespace ParkingSystem.Tests
             return Regex.Match(html, @"<tr>((?:(?!</tr>).)*<td>" + Regex.Escape(cell) + "</td>(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline).Groups[1].Value;
         }
 
-        static async Task<string> Allocate(Portal portal, string site, string deviceId, string userId)
+        /// <summary>Allocates the device at the site to the user; the answer's message.</summary>
+        internal static async Task<string> Allocate(Portal portal, string site, string deviceId, string userId)
         {
             return JsonSerializer.Deserialize<string>(await portal.Post("Employee/DeviceAllocate", ("Site", site), ("Deviceid", deviceId), ("Userid", userId)));
         }

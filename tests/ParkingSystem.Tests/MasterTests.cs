@@ -141,7 +141,7 @@ namespace ParkingSystem.Tests
             var managerName = Portal.Unique("MsMgr");
             var managerId = await SitesUsers.AddUser(admin, managerName, "Manager");
             await SitesUsers.Allocate(admin, managerId, SitesUsers.IdOf(sites, mine));
-            var manager = await SitesUsers.LogIn(managerName + "@test.local", SitesUsers.MailedPassword(managerName + "@test.local"));
+            var manager = await SitesUsers.LogIn(managerName + "@test.local", Portal.MailedPassword(managerName + "@test.local"));
             Assert.NotNull(manager);
 
             var list = await manager.Get("Rate/ViewRate");

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.RegularExpressions;
+using Xunit;
 
 namespace ParkingSystem.Tests
 {
@@ -67,6 +68,38 @@ namespace ParkingSystem.Tests
         public static string Text(string html)
         {
             return WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]+>", " "));
+        }
+
+        /// <summary>The repository's root: REPO_ROOT, or the folder above the tests that holds db/schema.sql.</summary>
+        public static readonly string Root = FindRoot();
+
+        static string FindRoot()
+        {
+            var env = Environment.GetEnvironmentVariable("REPO_ROOT");
+            if (!string.IsNullOrEmpty(env)) return env;
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "db", "schema.sql"))) dir = dir.Parent;
+            return dir.FullName;
+        }
+
+        /// <summary>All the mail the SMTP server has logged (.run/smtp.log).</summary>
+        public static string MailLog()
+        {
+            return File.ReadAllText(Path.Combine(Root, ".run", "smtp.log"));
+        }
+
+        /// <summary>The whole of the last welcome mail (sent on allocation to sites) to the address.</summary>
+        public static string WelcomeMail(string email)
+        {
+            var mails = Regex.Matches(MailLog(), @"Hello Mr/Miss\..*Your Login Id  is: " + Regex.Escape(email) + @"<br /><br />Your Password is: ([A-Z]{8}) .*");
+            Assert.NotEmpty(mails);
+            return mails[^1].Value;
+        }
+
+        /// <summary>The password in the last welcome mail to the address.</summary>
+        public static string MailedPassword(string email)
+        {
+            return Regex.Match(WelcomeMail(email), "Your Password is: ([A-Z]{8})").Groups[1].Value;
         }
     }
 }

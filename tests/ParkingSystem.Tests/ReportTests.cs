@@ -55,7 +55,7 @@ namespace ParkingSystem.Tests
 
             Assert.Contains("Vehicle Report Mail Sent Successfully",
                 await s.Admin.Post("VehicleReport/SendEmail", ("Email", to), ("SiteName", s.Site)));
-            var mail = CustomerSetup.Mail();
+            var mail = Portal.MailLog();
             var start = mail.LastIndexOf("To: " + to);
             Assert.True(start >= 0, "no mail to " + to);
             Assert.Contains("<td>" + vehicle + "</td>", mail.Substring(start));
@@ -84,14 +84,9 @@ namespace ParkingSystem.Tests
         {
             var name = Portal.Unique("mgr");
             var email = name + "@test.local";
-            Assert.Contains("User Details Save Successfully", await s.Admin.Post("Employee/AddEmployee", ("User_Name", name), ("Email_Id", email),
-                ("Mobile_No", "9876543210"), ("Designation", "Manager"), ("Emp_Birth_Date", "01/01/1990"), ("Gender", "Male"), ("Address", "4 Hill Road")));
-            var userId = Regex.Match(await s.Admin.Get("Employee/ViewEmployee"), "<td>" + name + "</td>[\\s\\S]*?EditEmployee/(\\d+)").Groups[1].Value;
-            var siteId = Regex.Match(await s.Admin.Get("Employee/UserAllocationSite"), "value=\"(\\d+)\" /> " + Regex.Escape(s.Site) + "<").Groups[1].Value;
-            await s.Admin.Post("Employee/AllocateEmpSite", ("User_ID", userId), ("Name", siteId));
-            var password = Regex.Match(CustomerSetup.Mail(), "Your Login Id  is: " + email + "<br /><br />Your Password is: (\\S+) ").Groups[1].Value;
-            var portal = new Portal();
-            Assert.Contains("/UserLogin/LogOut", await portal.LogIn(email, password));
+            await SitesUsers.Allocate(s.Admin, await SitesUsers.AddUser(s.Admin, name, "Manager"), s.SiteId);
+            var portal = await SitesUsers.LogIn(email, Portal.MailedPassword(email));
+            Assert.NotNull(portal);
             return portal;
         }
 

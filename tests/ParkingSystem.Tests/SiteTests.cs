@@ -5,21 +5,10 @@ namespace ParkingSystem.Tests
 {
     /// <summary>
     /// Steps shared by the site and user tests: adding sites and users through the Admin's
-    /// forms, allocating sites, reading the welcome mail's password from the SMTP server's log.
+    /// forms, allocating sites, logging in (the mailed password: Portal.MailedPassword).
     /// </summary>
     static class SitesUsers
     {
-        static readonly string Root = FindRoot();
-
-        static string FindRoot()
-        {
-            var env = Environment.GetEnvironmentVariable("REPO_ROOT");
-            if (!string.IsNullOrEmpty(env)) return env;
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "db", "schema.sql"))) dir = dir.Parent;
-            return dir.FullName;
-        }
-
         public static (string, string)[] SiteForm(string name, params (string, string)[] changes)
         {
             var fields = new Dictionary<string, string>
@@ -70,9 +59,9 @@ namespace ParkingSystem.Tests
             return row;
         }
 
-        public static async Task<int> AddSite(Portal admin, string name)
+        public static async Task<int> AddSite(Portal admin, string name, params (string, string)[] changes)
         {
-            var html = await admin.Post("Site/AddSite", SiteForm(name));
+            var html = await admin.Post("Site/AddSite", SiteForm(name, changes));
             Assert.Contains("Site Details Save Successfully", html);
             return IdOf(await admin.Get("Site/ViewSite"), name);
         }
@@ -89,20 +78,6 @@ namespace ParkingSystem.Tests
             var fields = new List<(string, string)> { ("User_ID", userId.ToString()) };
             fields.AddRange(siteIds.Select(id => ("Name", id.ToString())));
             Assert.Equal("\"UserAllocationSite\"", await admin.Post("Employee/AllocateEmpSite", fields.ToArray()));
-        }
-
-        /// <summary>The whole of the last welcome mail sent to the address.</summary>
-        public static string WelcomeMail(string email)
-        {
-            var log = File.ReadAllText(Path.Combine(Root, ".run", "smtp.log"));
-            var mails = Regex.Matches(log, @"Hello Mr/Miss\..*Your Login Id  is: " + Regex.Escape(email) + @"<br /><br />Your Password is: ([A-Z]{8}) .*");
-            Assert.NotEmpty(mails);
-            return mails[^1].Value;
-        }
-
-        public static string MailedPassword(string email)
-        {
-            return Regex.Match(WelcomeMail(email), "Your Password is: ([A-Z]{8})").Groups[1].Value;
         }
 
         /// <summary>Logs in; null when the log-in page came back instead of the home page.</summary>
@@ -193,7 +168,7 @@ namespace ParkingSystem.Tests
             await SitesUsers.Allocate(admin, managerId, mineId);
 
             var email = managerName + "@test.local";
-            var manager = await SitesUsers.LogIn(email, SitesUsers.MailedPassword(email));
+            var manager = await SitesUsers.LogIn(email, Portal.MailedPassword(email));
             Assert.NotNull(manager);
             var html = await manager.Get("Site/ViewSiteManger");
             Assert.Contains(mine, html);

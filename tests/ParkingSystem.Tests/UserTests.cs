@@ -54,7 +54,7 @@ namespace ParkingSystem.Tests
             var id = await SitesUsers.AddUser(admin, name);
             await SitesUsers.Allocate(admin, id, site);
             var email = name + "@test.local";
-            var password = SitesUsers.MailedPassword(email);
+            var password = Portal.MailedPassword(email);
 
             await admin.Get("Employee/DeleteEmployee/" + id);
             Assert.Equal("/Employee/ViewEmployee", admin.LastPath);
@@ -79,11 +79,11 @@ namespace ParkingSystem.Tests
             await SitesUsers.Allocate(admin, id, site);
             Assert.Contains(siteName, SitesUsers.RowWith(await admin.Get("Employee/UserAllocationSite"), email));
             Assert.Contains("\"Name\":\"" + siteName + "\"", await admin.Get("Employee/BindAllotedsite?ID=" + id));
-            var mail = SitesUsers.WelcomeMail(email);
+            var mail = Portal.WelcomeMail(email);
             Assert.Contains("Your Designation is: Operator", mail);
             Assert.Contains(siteName, mail);
 
-            var operatorUser = await SitesUsers.LogIn(email, SitesUsers.MailedPassword(email));
+            var operatorUser = await SitesUsers.LogIn(email, Portal.MailedPassword(email));
             Assert.NotNull(operatorUser);
             Assert.Contains(name + " (Operator, " + siteName + ")", await operatorUser.Get("Home/Index"));
         }
@@ -100,7 +100,7 @@ namespace ParkingSystem.Tests
             var id = await SitesUsers.AddUser(admin, name);
             var email = name + "@test.local";
             await SitesUsers.Allocate(admin, id, firstId, secondId);
-            var password = SitesUsers.MailedPassword(email);
+            var password = Portal.MailedPassword(email);
 
             await admin.Get("Employee/DeAssignEmployee?UserId=" + id + "&Siteid=" + firstId);
             Assert.Equal("/Employee/UserAllocationSite", admin.LastPath);
@@ -132,7 +132,7 @@ namespace ParkingSystem.Tests
             await SitesUsers.Allocate(admin, managerId, mine);
 
             var email = managerName + "@test.local";
-            var manager = await SitesUsers.LogIn(email, SitesUsers.MailedPassword(email));
+            var manager = await SitesUsers.LogIn(email, Portal.MailedPassword(email));
             Assert.NotNull(manager);
             var html = await manager.Get("Employee/ViewEmployeeManager");
             Assert.Contains(colleague, html);
