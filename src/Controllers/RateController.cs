@@ -222,10 +222,10 @@ namespace ParkingSystem.Controllers
                                 DeviceCon.Close();
                             }
                         }
-                        ViewBag.SiteList = BindSiteDetails();
-                        // view BAG BIND Vehicles Types
-                        ViewBag.VehicleTypeList = BindVehiclesTypes();
                     }
+                    ViewBag.SiteList = BindSiteDetails();
+                    // view BAG BIND Vehicles Types
+                    ViewBag.VehicleTypeList = BindVehiclesTypes();
                     return View();
                 }
                 else if (Session["Designation"].ToString() == "Manager")
@@ -323,10 +323,10 @@ namespace ParkingSystem.Controllers
                                 DeviceCon.Close();
                             }
                         }
-                        ViewBag.SiteList = BindSiteDetailsByID(UserId);
-                        // view BAG BIND Vehicles Types
-                        ViewBag.VehicleTypeList = BindVehiclesTypes();
                     }
+                    ViewBag.SiteList = BindSiteDetailsByID(Convert.ToInt32(Session["UserID"]));
+                    // view BAG BIND Vehicles Types
+                    ViewBag.VehicleTypeList = BindVehiclesTypes();
                     return View();
                 }
                 else {

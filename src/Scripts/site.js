@@ -5,7 +5,7 @@ function getJson(url, data, done) {
         headers: { 'Content-Type': 'application/x-www-form-urlencoded' },
         body: new URLSearchParams(data || {}),
         credentials: 'same-origin'
-    }).then(function (r) { return r.json(); }).then(done);
+    }).then(function (r) { return r.text(); }).then(function (text) { done(text ? JSON.parse(text) : null); });
 }
 
 function fillSelect(select, items, valueKey, textKey, placeholder) {
