@@ -10,7 +10,7 @@ namespace ParkingSystem.Tests
     /// </summary>
     public class DeviceTests
     {
-        static string Message(string html)
+        internal static string Message(string html)
         {
             var m = Regex.Match(html, "<p class=\"message\">([^<]*)</p>");
             return m.Success ? m.Groups[1].Value.Trim() : null;
@@ -68,7 +68,7 @@ namespace ParkingSystem.Tests
             return m.Success ? m.Groups[1].Value : null;
         }
 
-        static string Row(string html, string cell)
+        internal static string Row(string html, string cell)
         {
             return Regex.Match(html, @"<tr>((?:(?!</tr>).)*<td>" + Regex.Escape(cell) + "</td>(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline).Groups[1].Value;
         }

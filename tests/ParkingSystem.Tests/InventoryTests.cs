@@ -9,19 +9,13 @@ namespace ParkingSystem.Tests
     /// </summary>
     public class InventoryTests
     {
-        static string Message(string html)
-        {
-            var m = Regex.Match(html, "<p class=\"message\">([^<]*)</p>");
-            return m.Success ? m.Groups[1].Value.Trim() : null;
-        }
-
         /// <summary>Adds an item through Inventory/AddInventory and returns its name and id.</summary>
         static async Task<(string Name, string Id)> NewItem(Portal portal, int quantity)
         {
             var name = Portal.Unique("Handhelds");
             var html = await portal.Post("Inventory/AddInventory", ("InventoryName", name), ("ModelName", "HX-1"),
                 ("Companyname", "Acme"), ("Quantity", quantity.ToString()), ("Description", "test stock"));
-            Assert.Equal("Device Inventory Details Save Successfully", Message(html));
+            Assert.Equal("Device Inventory Details Save Successfully", DeviceTests.Message(html));
             var id = Regex.Match(await portal.Get("Inventory/ViewInventory"), @"<td>(\d+)</td><td>" + Regex.Escape(name) + "</td>").Groups[1].Value;
             Assert.NotEqual("", id);
             return (name, id);
@@ -42,11 +36,6 @@ namespace ParkingSystem.Tests
             return portal.Post("Inventory/Distribution/" + id, ("SiteName", site), ("Quantity", itemQuantity.ToString()), ("DistriQuanty", quantity.ToString()));
         }
 
-        static string Row(string html, string cell)
-        {
-            return Regex.Match(html, @"<tr>((?:(?!</tr>).)*<td>" + Regex.Escape(cell) + "</td>(?:(?!</tr>).)*)</tr>", RegexOptions.Singleline).Groups[1].Value;
-        }
-
         static string Link(string row, string action)
         {
             return Regex.Match(row, "href=\"/([^\"]*" + action + "[^\"]*)\"").Groups[1].Value.Replace("&amp;", "&");
@@ -58,7 +47,7 @@ namespace ParkingSystem.Tests
             var portal = await Portal.Admin();
             var (name, id) = await NewItem(portal, 10);
             Assert.Equal(new[] { 10, 10, 0, 0, 10 }, await Stock(portal, name));
-            Assert.Equal("Device Inventory Details Details already Available", Message(await portal.Post("Inventory/AddInventory",
+            Assert.Equal("Device Inventory Details Details already Available", DeviceTests.Message(await portal.Post("Inventory/AddInventory",
                 ("InventoryName", name), ("ModelName", "HX-2"), ("Companyname", "Acme"), ("Quantity", "5"))));
 
             Assert.Contains("value=\"" + name + "\"", await portal.Get("Inventory/EditInventory/" + id));
@@ -82,14 +71,14 @@ namespace ParkingSystem.Tests
 
             var page = await portal.Get("Inventory/Distribution/" + id);
             Assert.Contains("name=\"Quantity\" value=\"10\"", page);
-            Assert.Equal("Distribution Details Save Successfully", Message(await Distribute(portal, id, site, 4, 10)));
-            Assert.Equal("Distribution Details  Update Successfully", Message(await Distribute(portal, id, site, 2, 10)));
+            Assert.Equal("Distribution Details Save Successfully", DeviceTests.Message(await Distribute(portal, id, site, 4, 10)));
+            Assert.Equal("Distribution Details  Update Successfully", DeviceTests.Message(await Distribute(portal, id, site, 2, 10)));
             Assert.Equal(new[] { 10, 4, 6, 0, 10 }, await Stock(portal, name));
             page = await portal.Get("Inventory/Distribution/" + id);
             Assert.Contains("class=\"distributed\">6<", page);
             Assert.Contains("<td>" + site + "</td><td class=\"siteqty\">6</td>", page);
 
-            var row = Row(await portal.Get("Inventory/ViewDistribution"), name);
+            var row = DeviceTests.Row(await portal.Get("Inventory/ViewDistribution"), name);
             Assert.Contains("class=\"siteqty\">6<", row);
             var scrapPage = await portal.Get(Link(row, "AddScrap"));
             Assert.Contains("<option value=\"" + deviceId + "\">", scrapPage);
@@ -97,18 +86,18 @@ namespace ParkingSystem.Tests
                 .Select(m => (m.Groups[1].Value, m.Groups[2].Value)).ToList();
             hidden.Add(("DeviceName", deviceId));
             hidden.Add(("ReasonScrap", "screen broken"));
-            Assert.Equal("Device Added Scrap Successfully", Message(await portal.Post("Inventory/AddScrap", hidden.ToArray())));
+            Assert.Equal("Device Added Scrap Successfully", DeviceTests.Message(await portal.Post("Inventory/AddScrap", hidden.ToArray())));
 
             var stock = await Stock(portal, name);
             Assert.Equal(new[] { 10, 4, 5, 1, 10 }, stock);
             Assert.Equal(stock[0], stock[1] + stock[2] + stock[3]);
-            row = Row(await portal.Get("Inventory/ViewDistribution"), name);
+            row = DeviceTests.Row(await portal.Get("Inventory/ViewDistribution"), name);
             Assert.Contains("class=\"siteqty\">5</td><td class=\"scrap\">1<", row);
-            Assert.Contains("<td>Inactive</td>", Row(await portal.Get("Device/ViewDevice"), imei));
+            Assert.Contains("<td>Inactive</td>", DeviceTests.Row(await portal.Get("Device/ViewDevice"), imei));
 
             page = await portal.Get("Inventory/Distribution/" + id);
             Assert.Contains("class=\"distributed\">6<", page);
-            await portal.Get(Link(Row(page, site), "Delete"));
+            await portal.Get(Link(DeviceTests.Row(page, site), "Delete"));
             Assert.Equal("/Inventory/ViewInventory", portal.LastPath);
             Assert.Equal(new[] { 10, 9, 0, 1, 10 }, await Stock(portal, name));
 
@@ -123,18 +112,18 @@ namespace ParkingSystem.Tests
             var (site, _) = await DeviceTests.NewSite(portal);
             var (name, id) = await NewItem(portal, 5);
 
-            Assert.Equal("Please Select Site For Device Allocation", Message(await Distribute(portal, id, "Please Select Site", 1, 5)));
-            Assert.Equal("Check Distribution  In Stock/ OUT OF STOCK", Message(await Distribute(portal, id, site, 6, 5)));
+            Assert.Equal("Please Select Site For Device Allocation", DeviceTests.Message(await Distribute(portal, id, "Please Select Site", 1, 5)));
+            Assert.Equal("Check Distribution  In Stock/ OUT OF STOCK", DeviceTests.Message(await Distribute(portal, id, site, 6, 5)));
             Assert.Equal(new[] { 5, 5, 0, 0, 5 }, await Stock(portal, name));
 
-            Assert.Equal("Distribution Details Save Successfully", Message(await Distribute(portal, id, site, 5, 5)));
-            Assert.Equal("Distribution Out Of Stock", Message(await Distribute(portal, id, site, 1, 5)));
+            Assert.Equal("Distribution Details Save Successfully", DeviceTests.Message(await Distribute(portal, id, site, 5, 5)));
+            Assert.Equal("Distribution Out Of Stock", DeviceTests.Message(await Distribute(portal, id, site, 1, 5)));
             Assert.Equal(new[] { 5, 0, 5, 0, 5 }, await Stock(portal, name));
 
             var scrap = await portal.Post("Inventory/AddScrap", ("InventoryName", name), ("SiteName", site), ("ModelName", "HX-1"),
                 ("Companyname", "Acme"), ("Quantity", "5"), ("Instock", "0"), ("Onfield", "5"), ("Total", "5"),
                 ("DeviceName", "Please Select Device"), ("ReasonScrap", "lost"));
-            Assert.Equal("Please Select Device For Scrap", Message(scrap));
+            Assert.Equal("Please Select Device For Scrap", DeviceTests.Message(scrap));
             Assert.Equal(new[] { 5, 0, 5, 0, 5 }, await Stock(portal, name));
         }
     }

@@ -30,14 +30,6 @@ namespace ParkingSystem.Tests
             }
         }
 
-        /// <summary>The id in the first cell of the row whose second cell is the text.</summary>
-        static string IdOf(string html, string text)
-        {
-            var match = Regex.Match(html, @"<td>(\d+)</td>\s*<td>" + Regex.Escape(text) + "</td>");
-            Assert.True(match.Success, text + " is not listed");
-            return match.Groups[1].Value;
-        }
-
         /// <summary>The value the form field shows.</summary>
         static string ValueOf(string html, string field)
         {
@@ -55,12 +47,12 @@ namespace ParkingSystem.Tests
             var admin = await Portal.Admin();
             var name = Portal.Unique("MsCar");
             Assert.Contains("VehicleType Details Save Successfully", await admin.Post("VehicleType/AddVehicleType", ("Vehicles_Type", name), ("Description", "four wheels")));
-            var id = IdOf(await admin.Get("VehicleType/ViewVehicleType"), name);
+            var id = SitesUsers.IdOf(await admin.Get("VehicleType/ViewVehicleType"), name).ToString();
 
             Assert.Equal(name, ValueOf(await admin.Get("VehicleType/EditVehicleType/" + id), "Vehicles_Type"));
             var list = await admin.Post("VehicleType/EditVehicleType/" + id, ("Vehicles_Type", name + "x"), ("Description", "changed"));
             Assert.Equal("/VehicleType/ViewVehicleType", admin.LastPath);
-            Assert.Equal(id, IdOf(list, name + "x"));
+            Assert.Equal(id, SitesUsers.IdOf(list, name + "x").ToString());
             Assert.Contains("changed", list);
 
             list = await admin.Get("VehicleType/DeleteVehicleType/" + id);
@@ -78,7 +70,7 @@ namespace ParkingSystem.Tests
 
             var html = await admin.Post("Rate/AddRate", ("SiteName", site), ("Vehicle_Type", car), ("SiteType", "FlatRate"), ("RateAmounts", "20.50"), ("FreeMinute", "10"));
             Assert.Contains("Flat Rate Details Save Successfully", html);
-            var id = IdOf(await admin.Get("Rate/ViewRate"), site);
+            var id = SitesUsers.IdOf(await admin.Get("Rate/ViewRate"), site).ToString();
             Assert.Contains("<td>" + car + "</td><td>FlatRate</td><td>20.50</td><td>10</td>", await admin.Get("Rate/ViewRate"));
 
             var edit = await admin.Get("Rate/EditRate/" + id);
@@ -105,7 +97,7 @@ namespace ParkingSystem.Tests
                 ("ExtraHourCharges", "5"), ("NightCharge", "50"), ("StartTime", "10:00 PM - 06:00 AM"));
             Assert.Contains("ProRate Details Save Successfully", html);
             var list = await admin.Get("Rate/ViewRate");
-            var id = IdOf(list, site);
+            var id = SitesUsers.IdOf(list, site).ToString();
             Assert.Contains("<td>5.00</td><td>50.00</td><td>10:00 PM</td><td>06:00 AM</td>", SitesUsers.RowWith(list, site));
 
             // The edit form posts the stored times back as they came; only the amount changes.
@@ -159,7 +151,7 @@ namespace ParkingSystem.Tests
             var name = Portal.Unique("MsTax");
             Assert.Contains("Tax Details Save Successfully", await admin.Post("Tax/AddTax", ("Tax_Name", name), ("Amount", "18.5"), ("Description", "gst")));
             var list = await admin.Get("Tax/ViewTax");
-            var id = IdOf(list, name);
+            var id = SitesUsers.IdOf(list, name).ToString();
             Assert.Contains("<td>18.5000</td><td>gst</td>", SitesUsers.RowWith(list, name));
 
             Assert.Equal("18.5000", ValueOf(await admin.Get("Tax/EditTax/" + id), "Amount"));
@@ -180,7 +172,7 @@ namespace ParkingSystem.Tests
             Assert.Contains("<option value=\"" + site + "\">", await admin.Get("Penlaty/AddPenalty"));
             Assert.Contains("Penlaty Details Save Successfully", await admin.Post("Penlaty/AddPenalty", ("PenaltyName", name), ("SiteName", site), ("Charges", "100"), ("Reason", "no helmet"), ("Description", "d")));
             var list = await admin.Get("Penlaty/ViewPenalty");
-            var id = IdOf(list, name);
+            var id = SitesUsers.IdOf(list, name).ToString();
             Assert.Contains("<td>" + site + "</td><td>100.00</td><td>no helmet</td>", SitesUsers.RowWith(list, name));
 
             Assert.Equal("100.00", ValueOf(await admin.Get("Penlaty/EditPenalty/" + id), "Charges"));
@@ -201,7 +193,7 @@ namespace ParkingSystem.Tests
             var html = await admin.Post("SettingPass/AddPass", ("Pass_Name", name), ("SiteNames", site), ("Vehicle_Type", car), ("VehicesTypes_ID", carId), ("Pass_Validity", "Monthly"), ("Amount", "500"));
             Assert.Contains("Pass Details Save Successfully", html);
             var list = await admin.Get("SettingPass/ViewPass");
-            var id = IdOf(list, name);
+            var id = SitesUsers.IdOf(list, name).ToString();
             Assert.Contains("<td>" + site + "</td><td>" + car + "</td><td>Monthly</td><td>30</td><td>500.00</td>", SitesUsers.RowWith(list, name));
 
             Assert.Equal("500.00", ValueOf(await admin.Get("SettingPass/EditPass/" + id), "Amount"));
@@ -235,7 +227,7 @@ namespace ParkingSystem.Tests
             Assert.Contains("\"SiteName\":\"" + site + "\"", await admin.Post("ReceiptNo/BindSite"));
 
             Assert.Equal("\"Receipt Initial Details Save Successfully\"", await admin.Post("ReceiptNo/AddDetails", ("ReceiptNumbers", prefix), ("SiteName", site)));
-            var id = IdOf(await admin.Get("ReceiptNo/ViewReceiptNum"), prefix);
+            var id = SitesUsers.IdOf(await admin.Get("ReceiptNo/ViewReceiptNum"), prefix).ToString();
             var record = await admin.Post("ReceiptNo/GetDetails", ("ID", id));
             Assert.Contains("\"ReceiptNumbers\":\"" + prefix + "\"", record);
             Assert.Contains("\"SiteName\":\"" + site + "\"", record);
