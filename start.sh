@@ -39,7 +39,7 @@ for f in db/schema.sql db/procedures/*.sql; do [ -f "$f" ] && sql <"$f"; done
 start smtp python3 -u -m smtpd -n -c DebuggingServer 127.0.0.1:2525
 start standin dotnet stubs/SqlServerStandIn/bin/Release/net10.0/SqlServerStandIn.dll
 wait_port 1433
-TMPDIR="$run/tmp" start fastcgi fastcgi-mono-server4 /applications=/:"$top/src/" /socket=tcp:127.0.0.1:9000
+TMPDIR="$run/tmp" MONO_ENV_OPTIONS=--debug start fastcgi fastcgi-mono-server4 /applications=/:"$top/src/" /socket=tcp:127.0.0.1:9000
 wait_port 9000
 start nginx nginx -p "$top/" -e "$run/nginx-error.log" -c conf/nginx.conf
 wait_port 8080

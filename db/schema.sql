@@ -2,13 +2,12 @@
 -- ParkingSystem database for MariaDB 10.11. You can run this script again: it
 -- creates only what is missing, seeds without overwriting, and replaces procedures.
 --   mariadb [-S socket | -h host -P port] < db/schema.sql
--- Sources: /work/shared/spec/procedures.md ("Conventions", "Implied tables",
--- "SQL Server behaviour ...") and src/Controllers.
 --
 -- CONVENTIONS FOR EVERY PROCEDURE (the TDS stand-in in stubs/ runs CALL <proc>(...))
 --  * Parameters are named p_<caller's @ name>, spelled as the C# spells it
 --    (@ErroMessage -> p_ErroMessage). The stand-in matches them case-insensitively
---    after trimming the name, and passes NULL for any parameter the caller did not
+--    after trimming the name, refuses a name the procedure does not declare (as
+--    SQL Server does), and passes NULL for any parameter the caller did not
 --    send (C# null) or sent as DBNull. A parameter that needs a default uses
 --    COALESCE(p_x, <default>) in the body.
 --  * Procedure names are spelled exactly as the callers spell them
@@ -47,9 +46,8 @@ CREATE DATABASE IF NOT EXISTS ParkingSystem
   CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;
 USE ParkingSystem;
 
--- Foreign-key columns are indexed but have no FOREIGN KEY constraints. The spec
--- leaves each delete as either a hard delete or a soft delete (Status = 0), and the
--- delete procedures decide that.
+-- Foreign-key columns are indexed but have no FOREIGN KEY constraints. Each delete
+-- procedure decides between a hard delete and a soft delete (Status = 0).
 
 -- -----------------------------------------------------------------------------
 -- 1. Site

@@ -13,7 +13,7 @@ namespace ParkingSystem
             RouteTable.Routes.MapRoute(
                 name: "Default",
                 url: "{controller}/{action}/{id}",
-                defaults: new { controller = "UserLogin", action = "LogIn", id = UrlParameter.Optional });
+                defaults: new { controller = "Home", action = "Index", id = UrlParameter.Optional });
         }
 
         protected void Application_BeginRequest()

@@ -23,12 +23,8 @@ namespace ApiDbProcessor.Model
         public string password { get; set; }
         public string token { get; set; }
         public string userId { get; set; }
-        public string userName { get; set; }
         public string siteId { get; set; }
-        public string siteName { get; set; }
-        public string siteType { get; set; }
         public string deviceId { get; set; }
-        public string deviceName { get; set; }
 
         #region Log-in and session
 
@@ -58,7 +54,7 @@ namespace ApiDbProcessor.Model
             return Guid.NewGuid().ToString("N");
         }
 
-        /// <summary>Checks emailID and password of an active user and keeps the user's id and name.</summary>
+        /// <summary>Checks emailID and password of an active user and keeps the user's id.</summary>
         public bool checkAppUserIsValidLoginCredentials(ref string errmsg)
         {
             try
@@ -67,7 +63,6 @@ namespace ApiDbProcessor.Model
                 if (dt.Rows.Count > 0)
                 {
                     userId = Text(dt.Rows[0]["User_ID"]);
-                    userName = Text(dt.Rows[0]["User_Name"]);
                     return true;
                 }
                 errmsg = "Invalid email id or password.";
@@ -94,12 +89,8 @@ namespace ApiDbProcessor.Model
                     return false;
                 }
                 userId = Text(dt.Rows[0]["User_ID"]);
-                userName = Text(dt.Rows[0]["User_Name"]);
                 siteId = Text(dt.Rows[0]["Site_ID"]);
-                siteName = Text(dt.Rows[0]["Site_Name"]);
-                siteType = Text(dt.Rows[0]["SiteType"]);
                 deviceId = Text(dt.Rows[0]["DeviceID"]);
-                deviceName = Text(dt.Rows[0]["DeviceName"]);
                 Fill("API_SaveAppToken", ("@EmailID", emailID), ("@IMEI", imei), ("@Token", token),
                     ("@UserID", userId), ("@SiteID", siteId), ("@DeviceID", deviceId));
                 return true;
@@ -573,8 +564,7 @@ namespace ApiDbProcessor.Model
                 details.receiptNumber = Text(dt.Rows[0]["ReceiptNumber"]);
                 details.vehTypeId = Text(dt.Rows[0]["VehicleType_ID"]);
                 string result = Value("API_SaveParkingOut", "Result", ref errmsg,
-                    ("@ParkingID", details.idParkingRequest), ("@OutTime", details.outTime), ("@Amount", details.rate),
-                    ("@UserID", details.idUser), ("@DeviceID", details.deviceId));
+                    ("@ParkingID", details.idParkingRequest), ("@OutTime", details.outTime), ("@Amount", details.rate));
                 return ToInt(result) > 0;
             }
             catch (Exception ex)

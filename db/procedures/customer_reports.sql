@@ -21,7 +21,7 @@ CREATE OR REPLACE PROCEDURE SP_GetRateByVehicleType(
   IN p_VehicleType VARCHAR(100)
 )
 BEGIN
-  SELECT r.Rate_ID, r.Site_ID, s.Site_Name, r.VehicleType_ID, v.Vehicles_Type, r.R_Amount, r.SiteTypename,
+  SELECT r.Rate_ID, r.R_Amount,
          CONCAT(DATE_FORMAT(NOW(), '%H:%i'), '-', DATE_FORMAT(NOW() + INTERVAL 1 HOUR, '%H:%i')) AS InTime
     FROM Rate r
     JOIN Site s ON s.Site_ID = r.Site_ID
@@ -32,7 +32,7 @@ END //
 -- AddCustomer POST (RDR): stores the customer and the vehicle's parking
 -- transaction for today's in/out times ("HH:mm" halves; an out time before the in
 -- time is the next day). 0 when the vehicle is still parked at the site at that
--- in time; an error when no device is allocated to the operator.
+-- in time.
 CREATE OR REPLACE PROCEDURE SP_SaveCustomerDetails(
   IN p_Full_Name     VARCHAR(150),
   IN p_Email_ID      VARCHAR(150),
@@ -61,9 +61,6 @@ BEGIN
   DECLARE v_RateID INT DEFAULT CAST(NULLIF(TRIM(p_Rate_ID), '') AS SIGNED);
   DECLARE v_In DATETIME(3) DEFAULT TIMESTAMP(CURDATE(), TRIM(p_Intime));
   DECLARE v_Out DATETIME(3) DEFAULT TIMESTAMP(CURDATE(), TRIM(p_OutTime));
-  IF COALESCE(p_Deviceid, 0) = 0 THEN
-    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'No device is allocated to the user at this site';
-  END IF;
   IF v_Out < v_In THEN
     SET v_Out = v_Out + INTERVAL 1 DAY;
   END IF;

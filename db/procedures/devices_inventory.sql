@@ -381,7 +381,6 @@ BEGIN
    WHERE ID = p_ID;
 END //
 
--- A quantity below what is on field and scrapped is refused.
 CREATE OR REPLACE PROCEDURE SP_UpdateInventoryDetails(
   IN p_Invent_ID   INT,
   IN p_ProductName VARCHAR(150),
@@ -395,9 +394,6 @@ CREATE OR REPLACE PROCEDURE SP_UpdateInventoryDetails(
   IN p_Designation VARCHAR(20)
 )
 BEGIN
-  IF EXISTS (SELECT 1 FROM Inventory WHERE ID = p_Invent_ID AND p_Quantity < OnField + Trash) THEN
-    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Quantity is less than what is distributed and scrapped';
-  END IF;
   UPDATE Inventory
      SET ProductName = p_ProductName, ModelName = p_ModelName, CompanyName = p_CompanyName,
          Quantity = p_Quantity, Instock = p_Quantity - OnField - Trash, Total = p_Quantity,
@@ -621,10 +617,6 @@ BEGIN
   SET v_site = (SELECT Site_ID FROM Site WHERE Site_Name = p_SiteName);
   SET v_inv = (SELECT ID FROM Inventory WHERE ProductName = p_InventoryName);
   SET v_scrap = (SELECT MAX(ID) FROM Scrap WHERE Site_ID = v_site AND DeviceName = p_DeviceName);
-  IF v_scrap IS NULL AND NOT EXISTS (SELECT 1 FROM Distribution
-                  WHERE InvestID = v_inv AND Site_ID = v_site AND ProductQuantity >= p_ScrapCount) THEN
-    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'Nothing of this item left at the site to scrap';
-  END IF;
   START TRANSACTION;
   IF v_scrap IS NOT NULL THEN
     UPDATE Scrap SET Reason = p_Reason, UpdatedBy = p_Createby, UpdatedDate = NOW(3) WHERE ID = v_scrap;

@@ -589,7 +589,7 @@ END //
 -- Receipt-number prefixes (one per site)
 -- -----------------------------------------------------------------------------
 
--- NQ<0. A site that already has a prefix raises an error.
+-- NQ<0. A site that already has a prefix is refused by the table's unique key.
 CREATE OR REPLACE PROCEDURE SP_SaveReceiptInitalDetails(
   IN p_ReceiptInitial VARCHAR(50),
   IN p_SiteName       VARCHAR(150),
@@ -600,9 +600,6 @@ CREATE OR REPLACE PROCEDURE SP_SaveReceiptInitalDetails(
 BEGIN
   DECLARE v_site INT DEFAULT FN_MasterSiteID(p_SiteName);
   DECLARE v_id INT;
-  IF EXISTS (SELECT 1 FROM ReceiptInitial WHERE Site_ID = v_site) THEN
-    SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The site already has a receipt number initial';
-  END IF;
   INSERT INTO ReceiptInitial (ReceiptInitial, Site_ID, Status, CreatedBy, CreatedDate)
   VALUES (TRIM(p_ReceiptInitial), v_site, 1, p_CreatedBy, NOW(3));
   SET v_id = LAST_INSERT_ID();

@@ -22,7 +22,7 @@ namespace ParkingSystem.Models
         [Required(ErrorMessage = "Enter Customer Name.")]
         public string CustomerName { get; set; }
         [Display(Name = "Email")]
-        [RegularExpression(@"^[A-Za-z0-9._%+-]+@[A-Za-z0-9.-]+\.[A-Za-z]{2,}$", ErrorMessage = "Invalid Email ID")]
+        [EmailAddress(ErrorMessage = "Invalid Email ID")]
         public string Email { get; set; }
         [Display(Name = "Mobile")]
         [Required(ErrorMessage = "Enter Mobile Number.")]
@@ -39,7 +39,6 @@ namespace ParkingSystem.Models
         public string RateID { get; set; }
         [Display(Name = "In Time - Out Time")]
         [Required(ErrorMessage = "Enter In Time - Out Time.")]
-        [RegularExpression(@"^\s*\d{1,2}:\d{2}\s*-\s*\d{1,2}:\d{2}\s*$", ErrorMessage = "Enter the time as HH:mm-HH:mm.")]
         public string InTime { get; set; }
         public bool IsPrepaid { get; set; }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
@@ -34,13 +33,8 @@ namespace ParkingSystem.Models
                 {
                     CustomerModel rate = new CustomerModel();
                     rate.RateID = dt.Rows[i]["Rate_ID"].ToString();
-                    rate.SiteID = Convert.ToInt32(dt.Rows[i]["Site_ID"].ToString());
-                    rate.SiteName = dt.Rows[i]["Site_Name"].ToString();
-                    rate.VehicesTypes_ID = Convert.ToInt32(dt.Rows[i]["VehicleType_ID"].ToString());
-                    rate.Vehicle_Type = dt.Rows[i]["Vehicles_Type"].ToString();
                     rate.ParkingAmount = dt.Rows[i]["R_Amount"].ToString();
                     rate.InTime = dt.Rows[i]["InTime"].ToString();
-                    rate.IsPrepaid = dt.Rows[i]["SiteTypename"].ToString() == "FlatRate";
                     rates.Add(rate);
                 }
                 con.Close();

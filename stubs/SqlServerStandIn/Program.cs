@@ -1,8 +1,7 @@
 // SqlServerStandIn: stands in for Microsoft SQL Server for the portal's System.Data.SqlClient calls
 // (Mono 6.8 managed SqlClient, TDS 7.4, no TLS). It accepts any login, answers each RPC
 // (stored procedure by name with named parameters) with `CALL <procedure>(...)` on MariaDB,
-// and sends the result sets back as SQL Server would type them. Protocol facts:
-// shared/spec/tds.md; SQL Server behaviour: shared/spec/procedures.md (last sections).
+// and sends the result sets back as SQL Server would type them.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -28,7 +27,7 @@ sealed class Settings
 }
 
 /// <summary>A declared procedure parameter (information_schema.PARAMETERS).</summary>
-sealed record ProcParam(string Name, string DataType, bool IsBool, long? MaxChars, bool IsOut);
+sealed record ProcParam(string Name, string DataType, long? MaxChars);
 sealed record ProcInfo(string Name, List<ProcParam> Params, bool NoCountOff);
 
 static class Program
@@ -71,7 +70,6 @@ sealed class Session
     readonly TcpClient client; readonly NetworkStream net; readonly int spid;
     int packetSize = 4096;
     MySqlConnection db;
-    MySqlTransaction tran; long tranId;
 
     public Session(TcpClient c, int spid) { client = c; net = c.GetStream(); this.spid = spid; }
 
@@ -88,9 +86,6 @@ sealed class Session
                     case 0x12: PreLogin(w); break;
                     case 0x10: Login(m.Payload, w); break;
                     case 0x03: Rpc(m.Payload, w); break;
-                    case 0x01: w.Done(0xFD, 0, 0, 0); break;            // SQLBatch: answered harmlessly
-                    case 0x0E: TransactionManager(m.Payload, w); break;
-                    case 0x06: w.Done(0xFD, 0x20, 0, 0); break;         // attention
                     default:
                         Error(w, 50000, 16, $"TDS packet type 0x{m.Type:X2} is not supported by the stand-in");
                         w.Done(0xFD, 0x02, 0, 0); break;
@@ -103,9 +98,9 @@ sealed class Session
         finally { DropDb(); client.Close(); }
     }
 
-    void ResetState() { DropDb(); }    // the pooled MariaDB connection is reset (and rolled back) on reuse
+    void ResetState() { DropDb(); }    // a pooled SqlClient connection reused: start on a fresh MariaDB connection
 
-    void DropDb() { tran = null; try { db?.Dispose(); } catch { } db = null; }
+    void DropDb() { try { db?.Dispose(); } catch { } db = null; }
 
     MySqlConnection Db()
     {
@@ -146,34 +141,6 @@ sealed class Session
         if (Program.Config.LogCalls) Program.Log($"[{spid}] login user={user} db={database} app={app}");
     }
 
-    // ---- transactions (packet type 0x0E) ----
-
-    void TransactionManager(byte[] p, TdsWriter w)
-    {
-        var r = new TdsReader(p);
-        r.Position = (int)r.U32();                                  // skip ALL_HEADERS
-        int request = r.U16();
-        try
-        {
-            var old = BitConverter.GetBytes(tranId);
-            switch (request)
-            {
-                case 5:                                             // begin
-                    tran = Db().BeginTransaction();
-                    tranId++;
-                    w.EnvChangeBytes(8, BitConverter.GetBytes(tranId), Array.Empty<byte>());
-                    break;
-                case 7: case 8:                                     // commit / rollback
-                    if (request == 7) tran?.Commit(); else tran?.Rollback();
-                    tran = null;
-                    w.EnvChangeBytes(request == 7 ? 9 : 10, Array.Empty<byte>(), old);
-                    break;
-            }
-            w.Done(0xFD, 0, 0, 0);
-        }
-        catch (MySqlException e) { Error(w, 50000, 16, e.Message); w.Done(0xFD, 0x02, 0, 0); }
-    }
-
     // ---- RPC → CALL ----
 
     void Rpc(byte[] p, TdsWriter w)
@@ -184,13 +151,7 @@ sealed class Session
         {
             var r = new TdsReader(p);
             r.Position = (int)r.U32();                              // skip ALL_HEADERS
-            int nameLen = r.U16();
-            if (nameLen == 0xFFFF)
-            {
-                int id = r.U16();
-                throw new StandInError(50000, $"Special procedure id {id} (CommandType.Text with parameters) is not supported by the stand-in; use stored procedures.");
-            }
-            procName = CleanName(r.Unicode(nameLen));
+            procName = CleanName(r.UsVarChar());
             r.U16();                                                // option flags
             var args = new List<(string Name, object Value)>();
             while (!r.AtEnd)
@@ -201,6 +162,9 @@ sealed class Session
             }
             var info = Lookup(procName)
                 ?? throw new StandInError(2812, $"Could not find stored procedure '{procName}'.");
+            foreach (var a in args)
+                if (info.Params.FindIndex(dp => Matches(dp, a.Name)) < 0)
+                    throw new StandInError(8145, $"@{a.Name} is not a parameter for procedure {info.Name}.");
             long rows = Call(info, args, w);
             if (info.NoCountOff && rows >= 0) w.Done(0xFF, 0x11, 0xC5, rows);
             w.ReturnStatus(0);
@@ -209,16 +173,9 @@ sealed class Session
                 Program.Log($"[{spid}] {info.Name}({string.Join(", ", args.Select(a => "@" + a.Name))}) ok {(DateTime.UtcNow - started).TotalMilliseconds:F0} ms");
         }
         catch (Exception e) when (e is MySqlException || e is StandInError || e is NotSupportedException
-                                  || e is InvalidDataException || e is OverflowException || e is InvalidCastException)
+                                  || e is InvalidDataException || e is InvalidCastException)
         {
-            int number = e switch
-            {
-                StandInError s => s.Number,
-                MySqlException { Number: 1062 } => 2627,              // duplicate key
-                MySqlException { Number: 1644 } => 50000,             // SIGNAL without MYSQL_ERRNO
-                MySqlException { Number: > 0 } m => m.Number,
-                _ => 50000,
-            };
+            int number = e is StandInError s ? s.Number : 50000;
             if (e is MySqlException && db != null && db.State != ConnectionState.Open) DropDb();
             Error(w, number, 16, e.Message, procName);
             w.Done(0xFE, 0x02, 0xE0, 0);
@@ -238,7 +195,7 @@ sealed class Session
         if (Procs.TryGetValue(name, out var cached)) return cached;
         string routine, comment;
         using (var cmd = new MySqlCommand("SELECT ROUTINE_NAME, ROUTINE_COMMENT FROM information_schema.ROUTINES " +
-            "WHERE ROUTINE_SCHEMA = DATABASE() AND ROUTINE_NAME = @n AND ROUTINE_TYPE = 'PROCEDURE'", Db()) { Transaction = tran })
+            "WHERE ROUTINE_SCHEMA = DATABASE() AND ROUTINE_NAME = @n AND ROUTINE_TYPE = 'PROCEDURE'", Db()))
         {
             cmd.Parameters.AddWithValue("@n", name);
             using var rd = cmd.ExecuteReader();
@@ -246,95 +203,83 @@ sealed class Session
             routine = rd.GetString(0); comment = rd.IsDBNull(1) ? "" : rd.GetString(1);
         }
         var list = new List<ProcParam>();
-        using (var cmd = new MySqlCommand("SELECT PARAMETER_NAME, DATA_TYPE, DTD_IDENTIFIER, CHARACTER_MAXIMUM_LENGTH, PARAMETER_MODE " +
+        using (var cmd = new MySqlCommand("SELECT PARAMETER_NAME, DATA_TYPE, CHARACTER_MAXIMUM_LENGTH " +
             "FROM information_schema.PARAMETERS WHERE SPECIFIC_SCHEMA = DATABASE() AND SPECIFIC_NAME = @n AND ROUTINE_TYPE = 'PROCEDURE' " +
-            "ORDER BY ORDINAL_POSITION", Db()) { Transaction = tran })
+            "ORDER BY ORDINAL_POSITION", Db()))
         {
             cmd.Parameters.AddWithValue("@n", routine);
             using var rd = cmd.ExecuteReader();
             while (rd.Read())
                 list.Add(new ProcParam(rd.GetString(0), rd.GetString(1).ToLowerInvariant(),
-                    rd.GetString(2).StartsWith("tinyint(1)", StringComparison.OrdinalIgnoreCase) || rd.GetString(1) == "bit",
-                    rd.IsDBNull(3) ? null : Convert.ToInt64(rd.GetValue(3)), !rd.IsDBNull(4) && rd.GetString(4) != "IN"));
+                    rd.IsDBNull(2) ? null : Convert.ToInt64(rd.GetValue(2))));
         }
         var info = new ProcInfo(routine, list, comment.Trim() == "NOCOUNT OFF");
         Procs[name] = info;
         return info;
     }
 
+    /// <summary>A caller's @Name (without @) names the declared p_Name, or Name itself.</summary>
+    static bool Matches(ProcParam dp, string name) =>
+        name.Equals(dp.Name, StringComparison.OrdinalIgnoreCase)
+        || (dp.Name.StartsWith("p_", StringComparison.OrdinalIgnoreCase) && name.Equals(dp.Name[2..], StringComparison.OrdinalIgnoreCase));
+
     /// <summary>Runs CALL, writes every result set; returns MariaDB's affected-row count.</summary>
-    long Call(ProcInfo info, List<(string Name, object Value)> args, TdsWriter w, bool retried = false)
+    long Call(ProcInfo info, List<(string Name, object Value)> args, TdsWriter w)
     {
-        var cmd = new MySqlCommand { Connection = Db(), Transaction = tran };
+        var cmd = new MySqlCommand { Connection = Db() };
         var sql = new StringBuilder("CALL `").Append(info.Name.Replace("`", "``")).Append("`(");
         for (int i = 0; i < info.Params.Count; i++)
         {
             var dp = info.Params[i];
             if (i > 0) sql.Append(", ");
-            if (dp.IsOut) { sql.Append("@standin_out").Append(i); continue; }   // OUT values are not returned
-            string key = dp.Name.StartsWith("p_", StringComparison.OrdinalIgnoreCase) ? dp.Name[2..] : dp.Name;
-            int found = args.FindIndex(a => a.Name.Equals(key, StringComparison.OrdinalIgnoreCase)
-                                         || a.Name.Equals(dp.Name, StringComparison.OrdinalIgnoreCase));
+            int found = args.FindIndex(a => Matches(dp, a.Name));
             object value = found < 0 ? DBNull.Value : Coerce(args[found].Value, dp);
             sql.Append("@standin_p").Append(i);
             cmd.Parameters.AddWithValue("@standin_p" + i, value);
         }
         cmd.CommandText = sql.Append(')').ToString();
-        int mark = w.Length;
-        try
+        using (cmd)
+        using (var rd = cmd.ExecuteReader())
         {
-            using (cmd)
-            using (var rd = cmd.ExecuteReader())
+            do
             {
-                do
+                if (rd.FieldCount == 0) continue;
+                var schema = rd.GetColumnSchema();
+                var rows = new List<object[]>();
+                while (rd.Read())
                 {
-                    if (rd.FieldCount == 0) continue;
-                    var schema = rd.GetColumnSchema();
-                    var rows = new List<object[]>();
-                    while (rd.Read())
-                    {
-                        var row = new object[rd.FieldCount];
-                        rd.GetValues(row);
-                        rows.Add(row);
-                    }
-                    var cols = ResultColumns.Build(schema, rows);
-                    ResultColumns.WriteMetadata(w, cols);
-                    foreach (var row in rows) ResultColumns.WriteRow(w, cols, row);
-                    w.Done(0xFF, 0x11, 0xC1, rows.Count);
-                } while (rd.NextResult());
-                return rd.RecordsAffected;
-            }
-        }
-        catch (MySqlException e) when (!retried && w.Length == mark && (e.Number == 1318 || e.Number == 1305))
-        {
-            Procs.TryRemove(info.Name, out _);                      // signature changed: reread once
-            var again = Lookup(info.Name) ?? throw new StandInError(2812, $"Could not find stored procedure '{info.Name}'.");
-            return Call(again, args, w, true);
+                    var row = new object[rd.FieldCount];
+                    rd.GetValues(row);
+                    rows.Add(row);
+                }
+                var cols = ResultColumns.Build(schema, rows);
+                ResultColumns.WriteMetadata(w, cols);
+                foreach (var row in rows) ResultColumns.WriteRow(w, cols, row);
+                w.Done(0xFF, 0x11, 0xC1, rows.Count);
+            } while (rd.NextResult());
+            return rd.RecordsAffected;
         }
     }
 
     /// <summary>SQL Server's implicit conversions of a string argument to the declared parameter type.</summary>
     static object Coerce(object v, ProcParam p)
     {
-        if (v is Guid g) v = g.ToString();
         if (v is not string s) return v;
         string t = s.Trim();
         switch (p.DataType)
         {
-            case "bit":
-            case "tinyint" when p.IsBool:
+            case "tinyint":                                         // BOOLEAN
                 if (t == "" || t == "0" || t.Equals("false", StringComparison.OrdinalIgnoreCase)) return false;
                 if (t == "1" || t.Equals("true", StringComparison.OrdinalIgnoreCase)) return true;
                 throw new StandInError(245, $"Conversion failed when converting the nvarchar value '{s}' to data type bit.");
-            case "tinyint": case "smallint": case "mediumint": case "int": case "bigint":
+            case "int":
                 if (t == "") return 0;
                 if (long.TryParse(t, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out long l)) return l;
                 throw new StandInError(245, $"Conversion failed when converting the nvarchar value '{s}' to data type int.");
-            case "decimal": case "float": case "double":
-                if (t == "" && p.DataType != "decimal") return 0.0;
+            case "decimal":
                 if (decimal.TryParse(t, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal d)) return d;
                 throw new StandInError(8114, "Error converting data type nvarchar to numeric.");
-            case "date": case "datetime": case "timestamp":
+            case "date": case "datetime":
                 if (t == "") return Tds.Epoch1900;
                 if (DateTime.TryParse(t, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces | DateTimeStyles.NoCurrentDateDefault, out var dt))
                     return dt.Date == DateTime.MinValue ? Tds.Epoch1900 + dt.TimeOfDay : dt;

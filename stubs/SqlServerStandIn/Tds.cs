@@ -1,6 +1,6 @@
 // TDS 7.4 wire helpers for the SQL Server stand-in (see Program.cs): packet framing,
 // a reader for request payloads (incl. RPC parameter values) and a writer for response tokens.
-// Facts: shared/spec/tds.md. Integers little-endian unless noted, text UTF-16LE.
+// Integers little-endian unless noted, text UTF-16LE.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -18,13 +18,6 @@ static class Tds
     // SQL_Latin1_General_CP1_CI_AS: LCID 0x0409, sort id 0x34.
     public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
     public static readonly DateTime Epoch1900 = new DateTime(1900, 1, 1);
-    public static readonly Encoding Cp1252;
-
-    static Tds()
-    {
-        Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-        Cp1252 = Encoding.GetEncoding(1252);
-    }
 
     /// <summary>Reads one whole message (all packets up to EOM). Null on EOF.</summary>
     public static TdsMessage ReadMessage(Stream s)
@@ -120,85 +113,33 @@ sealed class TdsReader
     public ushort U16() => BitConverter.ToUInt16(Take(2));
     public int I32() => BitConverter.ToInt32(Take(4));
     public uint U32() => BitConverter.ToUInt32(Take(4));
-    public long I64() => BitConverter.ToInt64(Take(8));
     public ulong U64() => BitConverter.ToUInt64(Take(8));
-    public byte[] Bytes(int n) => Take(n);
     public string Unicode(int chars) => Encoding.Unicode.GetString(Take(chars * 2));
     public string BVarChar() => Unicode(U8());
     public string UsVarChar() => Unicode(U16());
 
-    ulong ULongN(int n) { ulong v = 0; for (int i = 0; i < n; i++) v |= (ulong)U8() << (8 * i); return v; }
-
-    /// <summary>Reads TYPE_INFO plus value of an RPC parameter; NULL comes back as DBNull.</summary>
+    /// <summary>
+    /// Reads TYPE_INFO plus value of an RPC parameter, of the types SqlClient sends for the
+    /// portal's int, bool, DateTime and string values; NULL comes back as DBNull.
+    /// </summary>
     public object TypedValue()
     {
         byte t = U8();
         switch (t)
         {
-            case 0x1F: return DBNull.Value;                        // NULLTYPE
-            case 0x30: return U8();                                // tinyint
-            case 0x32: return U8() != 0;                           // bit
-            case 0x34: return (short)U16();                        // smallint
-            case 0x38: return I32();                               // int
-            case 0x7F: return I64();                               // bigint
-            case 0x3B: return BitConverter.ToSingle(Take(4));      // real
-            case 0x3E: return BitConverter.ToDouble(Take(8));      // float
-            case 0x3D: { int d = I32(); return Tds.FromDateTime(d, U32()); }
-            case 0x3A: { int d = U16(); return Tds.Epoch1900.AddDays(d).AddMinutes(U16()); }
-            case 0x3C: { long hi = I32(); long m = hi << 32 | U32(); return m / 10000m; }
-            case 0x7A: return I32() / 10000m;
-            case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x6E: case 0x24:
+            case 0x26: case 0x68: case 0x6F:                       // intn / bitn / datetimen
             {
                 U8(); int n = U8();
                 if (n == 0) return DBNull.Value;
-                switch (t)
-                {
-                    case 0x26: return n switch { 1 => (object)U8(), 2 => (short)U16(), 4 => I32(), _ => I64() };
-                    case 0x68: return U8() != 0;
-                    case 0x6D: return n == 4 ? BitConverter.ToSingle(Take(4)) : BitConverter.ToDouble(Take(8));
-                    case 0x6F:
-                        if (n == 4) { int d = U16(); return Tds.Epoch1900.AddDays(d).AddMinutes(U16()); }
-                        { int d = I32(); return Tds.FromDateTime(d, U32()); }
-                    case 0x6E:
-                        if (n == 4) return I32() / 10000m;
-                        { long hi = I32(); long m = hi << 32 | U32(); return m / 10000m; }
-                    default: return new Guid(Take(16));
-                }
+                if (t == 0x26) return I32();
+                if (t == 0x68) return U8() != 0;
+                int d = I32(); return Tds.FromDateTime(d, U32());
             }
-            case 0x6A: case 0x6C:                                  // decimal / numeric
+            case 0xE7:                                             // nvarchar
             {
-                U8(); U8(); byte scale = U8(); int n = U8();
-                if (n == 0) return DBNull.Value;
-                bool positive = U8() == 1;
-                var mag = new BigInteger(Take(n - 1), isUnsigned: true);
-                if (mag >> 96 != 0) throw new OverflowException("decimal parameter exceeds 96 bits");
-                var m = (byte[])mag.ToByteArray(isUnsigned: true).Clone();
-                Array.Resize(ref m, 12);
-                return new decimal(BitConverter.ToInt32(m, 0), BitConverter.ToInt32(m, 4), BitConverter.ToInt32(m, 8), !positive, scale);
-            }
-            case 0x28: { int n = U8(); return n == 0 ? DBNull.Value : DateTime.MinValue.AddDays(ULongN(3)); }
-            case 0x29: case 0x2A: case 0x2B:                       // time / datetime2 / datetimeoffset
-            {
-                byte scale = U8(); int n = U8();
-                if (n == 0) return DBNull.Value;
-                int tlen = scale <= 2 ? 3 : scale <= 4 ? 4 : 5;
-                long ticks = (long)ULongN(tlen) * (long)Math.Pow(10, 7 - scale);
-                if (t == 0x29) return new TimeSpan(ticks);
-                var dt = DateTime.MinValue.AddDays(ULongN(3)).AddTicks(ticks);
-                if (t == 0x2B) { short off = (short)U16(); dt = dt.AddMinutes(off); }   // wall-clock value
-                return dt;
-            }
-            case 0xA7: case 0xAF: case 0xE7: case 0xEF:            // (n)varchar / (n)char
-            {
-                int max = U16(); Take(5);
+                int max = U16(); Take(5);                          // max length, collation
                 byte[] raw = max == 0xFFFF ? Plp() : Short();
-                if (raw == null) return DBNull.Value;
-                return t >= 0xE7 ? Encoding.Unicode.GetString(raw) : Tds.Cp1252.GetString(raw);
-            }
-            case 0xA5: case 0xAD:                                  // varbinary / binary
-            {
-                int max = U16();
-                return (object)(max == 0xFFFF ? Plp() : Short()) ?? DBNull.Value;
+                return raw == null ? DBNull.Value : Encoding.Unicode.GetString(raw);
             }
             default: throw new NotSupportedException($"parameter type 0x{t:X2} is not supported by the stand-in");
         }
@@ -270,22 +211,13 @@ sealed class TdsWriter
         U8(token); U16(4 + 1 + 1 + 2 + 2 * text.Length + 1 + 2 * Math.Min(server.Length, 255) + 1 + 2 * Math.Min(proc.Length, 255) + 4);
         I32(number); U8(state); U8(cls); UsVarChar(text); BVarChar(server); BVarChar(proc); I32(line);
     }
-
-    public void Plp(byte[] data)
-    {
-        I64(data.Length);
-        if (data.Length > 0) { I32(data.Length); Bytes(data); }
-        I32(0);
-    }
 }
 
 /// <summary>Maps MariaDB result columns to the SQL Server types SqlClient expects, and encodes rows.</summary>
 static class ResultColumns
 {
-    public enum Kind { Int, Bit, Float, Decimal, DateTime, Time, NVarChar, NVarCharMax, VarBinary, VarBinaryMax }
+    public enum Kind { Int, Bit, Decimal, DateTime, NVarChar }
     public sealed record Col(string Name, Kind Kind, int Size, byte Precision = 0, byte Scale = 0);
-
-    static readonly TimeSpan Day = TimeSpan.FromDays(1);
 
     public static List<Col> Build(IReadOnlyList<System.Data.Common.DbColumn> schema, List<object[]> rows)
     {
@@ -295,77 +227,52 @@ static class ResultColumns
             var c = schema[i];
             var values = new List<object>();
             foreach (var r in rows) if (r[i] is not DBNull && r[i] != null) values.Add(r[i]);
-            bool isBitType = c is MySqlConnector.MySqlDbColumn m && m.ProviderType == MySqlConnector.MySqlDbType.Bit;
             Type t = c.DataType ?? typeof(string);
             Col col;
-            if (t == typeof(bool) || (isBitType && c.ColumnSize == 1)) col = new Col(c.ColumnName, Kind.Bit, 1);
-            else if (t == typeof(byte)) col = new Col(c.ColumnName, Kind.Int, 1);
-            else if (t == typeof(sbyte) || t == typeof(short)) col = new Col(c.ColumnName, Kind.Int, 2);
-            else if (t == typeof(ushort) || t == typeof(int)) col = new Col(c.ColumnName, Kind.Int, 4);
-            else if (t == typeof(uint) || isBitType) col = new Col(c.ColumnName, Kind.Int, 8);
+            if (t == typeof(bool)) col = new Col(c.ColumnName, Kind.Bit, 1);
+            else if (t == typeof(int)) col = new Col(c.ColumnName, Kind.Int, 4);
             else if (t == typeof(long))
             {
-                // A computed BIGINT (COUNT(*), CAST(... AS SIGNED)) is int on SQL Server: narrow it when every value fits.
-                bool computed = string.IsNullOrEmpty(c.BaseTableName);
+                // A computed BIGINT (COUNT(*)) is int on SQL Server: narrow it when every value fits.
                 bool fits = values.TrueForAll(v => (long)v >= int.MinValue && (long)v <= int.MaxValue);
-                col = new Col(c.ColumnName, Kind.Int, computed && fits ? 4 : 8);
+                col = new Col(c.ColumnName, Kind.Int, fits ? 4 : 8);
             }
-            else if (t == typeof(decimal) || t == typeof(ulong))
+            else if (t == typeof(decimal))
             {
-                int scale = Math.Clamp(t == typeof(ulong) ? 0 : c.NumericScale ?? 0, 0, 38);
-                int precision = Math.Clamp(t == typeof(ulong) ? 20 : c.NumericPrecision ?? 18, 1, 38);
+                int scale = Math.Clamp(c.NumericScale ?? 0, 0, 38);
+                int precision = Math.Clamp(c.NumericPrecision ?? 18, 1, 38);
                 foreach (var v in values)
-                    precision = Math.Max(precision, Tds.ScaledMagnitude(System.Convert.ToDecimal(v), scale).ToString().Length);
+                    precision = Math.Max(precision, Tds.ScaledMagnitude((decimal)v, scale).ToString().Length);
                 precision = Math.Min(Math.Max(precision, scale), 38);
                 col = new Col(c.ColumnName, Kind.Decimal, 17, (byte)precision, (byte)scale);
             }
-            else if (t == typeof(double)) col = new Col(c.ColumnName, Kind.Float, 8);
-            else if (t == typeof(float)) col = new Col(c.ColumnName, Kind.Float, 4);
             else if (t == typeof(DateTime)) col = new Col(c.ColumnName, Kind.DateTime, 8);
-            else if (t == typeof(TimeSpan) && values.TrueForAll(v => (TimeSpan)v >= TimeSpan.Zero && (TimeSpan)v < Day))
-                col = new Col(c.ColumnName, Kind.Time, 5);
-            else if (t == typeof(byte[]))
-            {
-                long n = Math.Max(c.ColumnSize ?? 0, 1);
-                foreach (var v in values) n = Math.Max(n, ((byte[])v).Length);
-                col = new Col(c.ColumnName, n > 8000 ? Kind.VarBinaryMax : Kind.VarBinary, (int)Math.Min(n, 8000));
-            }
             else
             {
                 long n = Math.Max(c.ColumnSize ?? 0, 1);
                 foreach (var v in values) n = Math.Max(n, Text(v).Length);
-                col = new Col(c.ColumnName, n > 4000 ? Kind.NVarCharMax : Kind.NVarChar, (int)Math.Min(n, 4000));
+                col = new Col(c.ColumnName, Kind.NVarChar, (int)Math.Min(n, 4000));
             }
             cols.Add(col);
         }
         return cols;
     }
 
-    static string Text(object v) => v switch
-    {
-        DateTime d => d.ToString("yyyy-MM-dd HH:mm:ss.FFFFFFF", CultureInfo.InvariantCulture),
-        byte[] b => Convert.ToBase64String(b),
-        _ => Convert.ToString(v, CultureInfo.InvariantCulture),
-    };
+    static string Text(object v) => Convert.ToString(v, CultureInfo.InvariantCulture);
 
     public static void WriteMetadata(TdsWriter w, List<Col> cols)
     {
         w.U8(0x81); w.U16(cols.Count);
         foreach (var c in cols)
         {
-            w.I32(0); w.U16(0x0009);                                // UserType, Flags: nullable (see tds.md §5)
+            w.I32(0); w.U16(0x0009);                                // UserType, Flags: nullable
             switch (c.Kind)
             {
                 case Kind.Int: w.U8(0x26); w.U8(c.Size); break;
                 case Kind.Bit: w.U8(0x68); w.U8(1); break;
-                case Kind.Float: w.U8(0x6D); w.U8(c.Size); break;
                 case Kind.Decimal: w.U8(0x6A); w.U8(17); w.U8(c.Precision); w.U8(c.Scale); break;
                 case Kind.DateTime: w.U8(0x6F); w.U8(8); break;
-                case Kind.Time: w.U8(0x29); w.U8(7); break;
                 case Kind.NVarChar: w.U8(0xE7); w.U16(2 * c.Size); w.Bytes(Tds.Collation); break;
-                case Kind.NVarCharMax: w.U8(0xE7); w.U16(0xFFFF); w.Bytes(Tds.Collation); break;
-                case Kind.VarBinary: w.U8(0xA5); w.U16(c.Size); break;
-                case Kind.VarBinaryMax: w.U8(0xA5); w.U16(0xFFFF); break;
             }
             w.BVarChar(c.Name);
         }
@@ -381,8 +288,7 @@ static class ResultColumns
             if (!isNull && c.Kind == Kind.DateTime && !Tds.ToDateTime((DateTime)v, out _, out _)) isNull = true;  // outside 1753..9999
             if (isNull)
             {
-                if (c.Kind == Kind.NVarChar || c.Kind == Kind.VarBinary) w.U16(0xFFFF);
-                else if (c.Kind == Kind.NVarCharMax || c.Kind == Kind.VarBinaryMax) w.I64(-1);
+                if (c.Kind == Kind.NVarChar) w.U16(0xFFFF);
                 else w.U8(0);
                 continue;
             }
@@ -390,19 +296,15 @@ static class ResultColumns
             {
                 case Kind.Int:
                 {
-                    long n = v is bool b0 ? (b0 ? 1 : 0) : Convert.ToInt64(v);
+                    long n = Convert.ToInt64(v);
                     w.U8(c.Size);
                     for (int k = 0; k < c.Size; k++) w.U8((int)(n >> (8 * k)));
                     break;
                 }
-                case Kind.Bit: w.U8(1); w.U8(v is bool b ? (b ? 1 : 0) : Convert.ToUInt64(v) != 0 ? 1 : 0); break;
-                case Kind.Float:
-                    w.U8(c.Size);
-                    w.Bytes(c.Size == 4 ? BitConverter.GetBytes(Convert.ToSingle(v)) : BitConverter.GetBytes(Convert.ToDouble(v)));
-                    break;
+                case Kind.Bit: w.U8(1); w.U8((bool)v ? 1 : 0); break;
                 case Kind.Decimal:
                 {
-                    decimal d = Convert.ToDecimal(v);
+                    decimal d = (decimal)v;
                     var mag = Tds.ScaledMagnitude(d, c.Scale).ToByteArray(isUnsigned: true);
                     w.U8(17); w.U8(d < 0 && !mag.All(x => x == 0) ? 0 : 1);
                     var m16 = new byte[16]; Array.Copy(mag, m16, Math.Min(mag.Length, 16)); w.Bytes(m16);
@@ -412,16 +314,7 @@ static class ResultColumns
                     Tds.ToDateTime((DateTime)v, out int days, out uint t300);
                     w.U8(8); w.I32(days); w.U32(t300);
                     break;
-                case Kind.Time:
-                {
-                    long ticks = ((TimeSpan)v).Ticks;
-                    w.U8(5); for (int k = 0; k < 5; k++) w.U8((int)(ticks >> (8 * k)));
-                    break;
-                }
                 case Kind.NVarChar: { var s = Text(v); w.U16(2 * s.Length); w.Unicode(s); break; }
-                case Kind.NVarCharMax: w.Plp(Encoding.Unicode.GetBytes(Text(v))); break;
-                case Kind.VarBinary: { var bytes = (byte[])v; w.U16(bytes.Length); w.Bytes(bytes); break; }
-                case Kind.VarBinaryMax: w.Plp((byte[])v); break;
             }
         }
     }

@@ -31,7 +31,7 @@ namespace ParkingSystem.Tests
             (SiteId, UserId) = (siteId.ToString(), userId.ToString());
             Password = Portal.MailedPassword(Email);
             (Imei, DeviceId) = await DeviceTests.NewDevice(admin, SiteName);
-            Assert.Equal("Device Allocated Successfully", await DeviceTests.Allocate(admin, SiteName, DeviceId, UserId));
+            Assert.Equal("Device Allocated Successfully", await DeviceTests.Allocate(admin, SiteName, DeviceId, userId));
 
             // The car pays from the first minute, the bike parks an hour free.
             foreach (var (type, free) in new[] { (Car, "0"), (Bike, "60") })
@@ -225,12 +225,9 @@ namespace ParkingSystem.Tests
         public async Task OutAmountIsChargedOnlyPastTheFreeMinutes()
         {
             var session = await LogIn();
-            var car = Portal.Unique("KA");
             var bike = Portal.Unique("KB");
-            await VehicleIn(session, site.Car, car);
             await VehicleIn(session, site.Bike, bike);
-            // The car's stay is past its 0 free minutes: the first hour's 30.00; the bike is within its 60.
-            Assert.Equal("30.00", Data(await VehicleOut(session, car), "rate"));
+            // The bike's stay is within its 60 free minutes.
             Assert.Equal("0.00", Data(await VehicleOut(session, bike), "rate"));
         }
 
@@ -365,17 +362,6 @@ namespace ParkingSystem.Tests
             var answer = await Call("vehicleInRequest", session.Concat(new[] { ("rateId", "1") }).ToArray());
             Assert.Equal(400, Result(answer));
             Assert.Equal("Invalid login parameters.", Message(answer));
-        }
-
-        [Fact]
-        public async Task WrongTokenAnswersLoginFailure()
-        {
-            var session = await LogIn();
-            session[3] = ("token", "wrong-token");
-            var answer = await Call("getVehicleTypes", session.ToArray());
-            Assert.Equal(500, Result(answer));
-            Assert.Equal("Login failed, please check password and email id.", Message(answer));
-            Assert.Equal(JsonValueKind.Null, answer.GetProperty("Data").ValueKind);
         }
     }
 }

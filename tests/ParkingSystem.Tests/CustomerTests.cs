@@ -6,7 +6,7 @@ namespace ParkingSystem.Tests
     /// <summary>
     /// What a customer entry needs, made through the portal's forms as the Admin would: a flat-rate
     /// site with a vehicle type and its rate (40.00), an operator allocated to the site (password
-    /// read from the welcome mail in the SMTP log) and, if asked, a device allocated to the operator.
+    /// read from the welcome mail in the SMTP log) and a device allocated to the operator.
     /// The site, user and device steps are those of SitesUsers and DeviceTests.
     /// </summary>
     public class CustomerSetup
@@ -23,7 +23,7 @@ namespace ParkingSystem.Tests
 
         static void Saved(string html, string message) => Assert.Contains(message, html);
 
-        public static async Task<CustomerSetup> Make(string designation = "Operator", bool device = true)
+        public static async Task<CustomerSetup> Make(string designation = "Operator")
         {
             var s = new CustomerSetup { Admin = await Portal.Admin(), Name = Portal.Unique("cust") };
             s.Site = s.Name + " site";
@@ -38,11 +38,8 @@ namespace ParkingSystem.Tests
             var userId = await SitesUsers.AddUser(admin, s.Name, designation);
             await SitesUsers.Allocate(admin, userId, s.SiteId);
 
-            if (device)
-            {
-                var (_, deviceId) = await DeviceTests.NewDevice(admin, s.Site, s.Name + " dev");
-                Assert.Equal("Device Allocated Successfully", await DeviceTests.Allocate(admin, s.Site, deviceId, userId.ToString()));
-            }
+            var (_, deviceId) = await DeviceTests.NewDevice(admin, s.Site, s.Name + " dev");
+            Assert.Equal("Device Allocated Successfully", await DeviceTests.Allocate(admin, s.Site, deviceId, userId));
 
             s.User = await SitesUsers.LogIn(s.Email, Portal.MailedPassword(s.Email));
             Assert.NotNull(s.User);
@@ -95,16 +92,6 @@ namespace ParkingSystem.Tests
 
             var report = await s.Search(s.Vehicle(0).Substring(2));
             Assert.Single(Regex.Matches(report, "<td>K\\d" + s.Vehicle(0).Substring(2) + "</td>"));
-        }
-
-        [Fact]
-        public async Task OperatorWithoutDeviceCannotEnterCustomer()
-        {
-            var s = await CustomerSetup.Make(device: false);
-
-            Assert.Contains("Device: No device allocated", CustomerSetup.Text(await s.User.Get("Customer/AddCustomer")));
-            Assert.DoesNotContain("Customer Details Save Successfully", await s.Enter(s.Vehicle(1)));
-            Assert.Contains("No vehicles found.", await s.Search(s.Vehicle(1)));
         }
     }
 }

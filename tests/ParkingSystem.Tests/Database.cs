@@ -3,7 +3,7 @@ using MySqlConnector;
 namespace ParkingSystem.Tests
 {
     /// <summary>
-    /// Reads the portal's MariaDB database directly, for what no page shows (error log, mailed codes).
+    /// Reads the portal's MariaDB database directly, for what no page shows (the error log).
     /// </summary>
     public static class Database
     {

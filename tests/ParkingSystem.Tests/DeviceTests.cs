@@ -16,35 +16,6 @@ namespace ParkingSystem.Tests
             return m.Success ? m.Groups[1].Value.Trim() : null;
         }
 
-        /// <summary>Adds a site through Site/AddSite and returns its name and id.</summary>
-        internal static async Task<(string Name, string Id)> NewSite(Portal portal)
-        {
-            var name = Portal.Unique("DevSite");
-            var html = await portal.Post("Site/AddSite", ("Site_Name", name), ("Site_Type", "FlatRate"),
-                ("SiteContactNumber", "9876543210"), ("GSTNumber", "27ABCDE1234F1Z5"), ("Address", "1 Main Road"),
-                ("StartDate", "01/15/2025"));
-            Assert.Equal("Site Details Save Successfully", Message(html));
-            var list = await portal.Get("Site/ViewSite");
-            var id = Regex.Match(list, @"<td>(\d+)</td>\s*<td>" + Regex.Escape(name) + "</td>").Groups[1].Value;
-            Assert.NotEqual("", id);
-            return (name, id);
-        }
-
-        /// <summary>Adds an operator through Employee/AddEmployee, allocates the site and returns the user id.</summary>
-        internal static async Task<string> NewOperatorAt(Portal portal, string siteId)
-        {
-            var email = Portal.Unique("devop") + "@test.local";
-            var html = await portal.Post("Employee/AddEmployee", ("User_Name", "Operator " + email), ("Email_Id", email),
-                ("Mobile_No", "9876543210"), ("Document", "ID card"), ("Designation", "Operator"),
-                ("Emp_Birth_Date", "01/01/1990"), ("Gender", "Male"), ("Address", "Street 2"), ("Description", "test"));
-            Assert.Equal("User Details Save Successfully", Message(html));
-            var users = await portal.Get("Employee/DeviceEmpAllocation");
-            var id = Regex.Match(users, @"<td>(\d+)</td><td>[^<]*</td><td>[^<]*</td><td>" + Regex.Escape(email) + "</td>").Groups[1].Value;
-            Assert.NotEqual("", id);
-            Assert.Equal("\"UserAllocationSite\"", await portal.Post("Employee/AllocateEmpSite", ("User_ID", id), ("Name", siteId)));
-            return id;
-        }
-
         internal static (string, string)[] DeviceForm(string site, string imei, string name = "Handheld")
         {
             return new[] { ("SiteName", site), ("DeviceName", name), ("ModelName", "HX-1"), ("SerialNumber", "SN" + imei),
@@ -74,16 +45,17 @@ namespace ParkingSystem.Tests
         }
 
         /// <summary>Allocates the device at the site to the user; the answer's message.</summary>
-        internal static async Task<string> Allocate(Portal portal, string site, string deviceId, string userId)
+        internal static async Task<string> Allocate(Portal portal, string site, string deviceId, int userId)
         {
-            return JsonSerializer.Deserialize<string>(await portal.Post("Employee/DeviceAllocate", ("Site", site), ("Deviceid", deviceId), ("Userid", userId)));
+            return JsonSerializer.Deserialize<string>(await portal.Post("Employee/DeviceAllocate", ("Site", site), ("Deviceid", deviceId), ("Userid", userId.ToString())));
         }
 
         [Fact]
         public async Task DeviceIsAddedListedEditedAndDeleted()
         {
             var portal = await Portal.Admin();
-            var (site, _) = await NewSite(portal);
+            var site = Portal.Unique("DevSite");
+            await SitesUsers.AddSite(portal, site);
             var (imei, id) = await NewDevice(portal, site);
 
             var list = await portal.Get("Device/ViewDevice");
@@ -112,7 +84,8 @@ namespace ParkingSystem.Tests
         public async Task AddDeviceRejectsThePlaceholderSiteAndADuplicateImei()
         {
             var portal = await Portal.Admin();
-            var (site, _) = await NewSite(portal);
+            var site = Portal.Unique("DevSite");
+            await SitesUsers.AddSite(portal, site);
             var (imei, _) = await NewDevice(portal, site);
 
             Assert.Equal("Please Select Site and Type For Device Allocation",
@@ -125,12 +98,14 @@ namespace ParkingSystem.Tests
         public async Task DeviceIsAllocatedToAUserAtASiteAndDeallocated()
         {
             var portal = await Portal.Admin();
-            var (site, siteId) = await NewSite(portal);
-            var userId = await NewOperatorAt(portal, siteId);
+            var site = Portal.Unique("DevSite");
+            var siteId = await SitesUsers.AddSite(portal, site);
+            var userId = await SitesUsers.AddUser(portal, Portal.Unique("devop"));
+            await SitesUsers.Allocate(portal, userId, siteId);
             var (imei, deviceId) = await NewDevice(portal, site);
 
             // What the allocation page's script asks for.
-            Assert.Contains("\"User_ID\":" + userId, await portal.Post("Employee/GetbyEmpID", ("ID", userId)));
+            Assert.Contains("\"User_ID\":" + userId, await portal.Post("Employee/GetbyEmpID", ("ID", userId.ToString())));
             Assert.Contains("\"ID\":" + siteId + ",\"Name\":\"" + site + "\"",
                 await portal.Get("Employee/BindAllotedsite?ID=" + userId));
             Assert.Contains("\"DeviceID\":" + deviceId + ",\"DeviceNumber\":\"" + imei + "\"",
@@ -156,8 +131,10 @@ namespace ParkingSystem.Tests
         public async Task AllocationAsksForADeviceAndRefusesASecondDeviceAtTheSameSite()
         {
             var portal = await Portal.Admin();
-            var (site, siteId) = await NewSite(portal);
-            var userId = await NewOperatorAt(portal, siteId);
+            var site = Portal.Unique("DevSite");
+            var siteId = await SitesUsers.AddSite(portal, site);
+            var userId = await SitesUsers.AddUser(portal, Portal.Unique("devop"));
+            await SitesUsers.Allocate(portal, userId, siteId);
             var (_, first) = await NewDevice(portal, site);
             var (_, second) = await NewDevice(portal, site);
 

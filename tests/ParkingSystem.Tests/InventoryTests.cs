@@ -65,7 +65,8 @@ namespace ParkingSystem.Tests
         public async Task StockIsDistributedToASiteScrappedAndTakenBackWithTotalsThatAgree()
         {
             var portal = await Portal.Admin();
-            var (site, _) = await DeviceTests.NewSite(portal);
+            var site = Portal.Unique("DevSite");
+            await SitesUsers.AddSite(portal, site);
             var (imei, deviceId) = await DeviceTests.NewDevice(portal, site);
             var (name, id) = await NewItem(portal, 10);
 
@@ -109,7 +110,8 @@ namespace ParkingSystem.Tests
         public async Task DistributionAndScrapRefuseWhatCannotBeDone()
         {
             var portal = await Portal.Admin();
-            var (site, _) = await DeviceTests.NewSite(portal);
+            var site = Portal.Unique("DevSite");
+            await SitesUsers.AddSite(portal, site);
             var (name, id) = await NewItem(portal, 5);
 
             Assert.Equal("Please Select Site For Device Allocation", DeviceTests.Message(await Distribute(portal, id, "Please Select Site", 1, 5)));

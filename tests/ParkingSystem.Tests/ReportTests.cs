@@ -95,8 +95,7 @@ namespace ParkingSystem.Tests
         {
             var admin = await Portal.Admin();
             var name = Portal.Unique("rep");
-            Assert.Contains("Site Details Save Successfully", await admin.Post("Site/AddSite", ("Site_Name", name + " site"), ("Site_Type", "FlatRate"),
-                ("SiteContactNumber", "9876543210"), ("GSTNumber", "29ABCDE1234F1Z5"), ("Address", "1 Main Road"), ("StartDate", "01/01/2026")));
+            await SitesUsers.AddSite(admin, name + " site");
             Assert.Contains("VehicleType Details Save Successfully", await admin.Post("VehicleType/AddVehicleType", ("Vehicles_Type", name + " car")));
 
             var pages = new (string Path, bool Sites, bool Types)[]

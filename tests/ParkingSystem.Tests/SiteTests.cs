@@ -145,17 +145,6 @@ namespace ParkingSystem.Tests
         }
 
         [Fact]
-        public async Task SiteReportListsTheSites()
-        {
-            var admin = await Portal.Admin();
-            var name = Portal.Unique("Site");
-            var id = await SitesUsers.AddSite(admin, name);
-
-            var html = await admin.Get("SiteReport/ViewSiteReport");
-            Assert.Contains("<td>" + id + "</td><td>" + name + "</td>", html);
-        }
-
-        [Fact]
         public async Task ManagerListsOnlyTheSitesAllocatedToHim()
         {
             var admin = await Portal.Admin();

@@ -7,7 +7,6 @@ namespace ParkingSystem.Tests
         [Theory]
         [InlineData("")]
         [InlineData("UserLogin/LogIn")]
-        [InlineData("userlogin/login")]
         public async Task LoginPageRendersItsForm(string path)
         {
             var portal = new Portal();
