@@ -157,10 +157,10 @@ namespace ParkingSystem.Controllers
                     else
                     {
                         CustomerModel cs = new CustomerModel();
-                        ViewBag.SiteName = Convert.ToString(dt.Rows[0]["SiteName"].ToString());
-                        ViewBag.SiteType = Convert.ToString(dt.Rows[0]["SiteTypename"].ToString());
-                        ViewBag.Device = Convert.ToString(dt.Rows[0]["DeviceName"].ToString());
-                        DEVICEID = Convert.ToInt32(dt.Rows[0]["DeviceID"].ToString());
+                        ViewBag.SiteName = null;
+                        ViewBag.SiteType = null;
+                        ViewBag.Device = null;
+                        DEVICEID = 0;
                     }
                     DeviceCon.Close();
                 }
@@ -191,6 +191,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddCustomer(CustomerModel customer)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (ModelState.IsValid)
@@ -207,6 +208,11 @@ namespace ParkingSystem.Controllers
                         SiteName = Session["SiteName"].ToString();
                         Designation = Session["Designation"].ToString();
                         SiteInfo(SiteID, UserId);
+                        if (DEVICEID == 0)
+                        {
+                            ViewBag.Message = "No Device Allocated To You At This Site";
+                        }
+                        else
                         using (DeviceCon = new SqlConnection(strconnect))
                     {
                         DeviceCommand = new SqlCommand("SP_SaveCustomerDetails", DeviceCon);

@@ -144,6 +144,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddDevice(DeviceModel Device)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -548,6 +549,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult EditDevice(int id, DeviceModel Device1)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -657,7 +659,8 @@ namespace ParkingSystem.Controllers
         /// <summary>
         /// Delete Device
         /// </summary>
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteDevice(int id)
         {
             if (Session["UserName"] != null || Session["UserID"] != null || Session["Designation"] != null || Session["SiteID"] != null || Session["SiteName"] != null)
@@ -963,6 +966,10 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
 
+                    if (!BindSiteDetailsByID(UserId).Exists(s => s.Site_ID == SiteID1))
+                    {
+                        return PartialView("ViewEmployeeManager");
+                    }
                     #region  For Active InActive Count MAnager
                     GetDeviceCountManger(SiteID1);
                     #endregion

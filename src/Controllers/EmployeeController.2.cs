@@ -146,6 +146,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult EditEmployee(int id, EmployeeModel Employee)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -319,6 +320,7 @@ namespace ParkingSystem.Controllers
         }
         public ActionResult ClearEdit()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
                 EmployeeModel Emp = new EmployeeModel();

@@ -19,7 +19,8 @@ namespace ParkingSystem.Controllers
 {
     public partial class EmployeeController : Controller
     {
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteEmployee(int id)
         {
             if (Session["UserName"] != null || Session["UserID"] != null || Session["Designation"] != null || Session["SiteID"] != null || Session["SiteName"] != null)

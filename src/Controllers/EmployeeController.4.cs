@@ -52,6 +52,7 @@ namespace ParkingSystem.Controllers
                                 EmailConnection.Close();
                                 GETCredentials();
                                 Password = RandomString(8);
+                                bool saved = false;
                                 for (iter = 0; iter < Name.Count(); iter++)
                                 {
                                     string getvalue_ = Name[iter];
@@ -72,16 +73,15 @@ namespace ParkingSystem.Controllers
                                             cmd.Parameters.AddWithValue("@Designation", Designation1);
 
                                             conn.Open();
-                                            cmd.ExecuteNonQuery();
-
                                             int rc = cmd.ExecuteNonQuery();
+                                            saved = true;
 
                                             cmd.Dispose();
 
                                         }
                                     }
                                 }
-                                if (string.IsNullOrEmpty(Password) == false)
+                                if (saved && string.IsNullOrEmpty(Password) == false)
                                 {
                                     using (SqlConnection myconnection1 = new SqlConnection(strconnect))
                                     {
@@ -196,6 +196,7 @@ namespace ParkingSystem.Controllers
                                 EmailConnection.Close();
                                 GETCredentials();
                                 Password = RandomString(8);
+                                bool saved = false;
                                 for (iter = 0; iter < Name.Count(); iter++)
                                 {
                                     string getvalue_ = Name[iter];
@@ -216,16 +217,15 @@ namespace ParkingSystem.Controllers
                                             cmd.Parameters.AddWithValue("@Designation", Designation1);
 
                                             conn.Open();
-                                            cmd.ExecuteNonQuery();
-
                                             int rc = cmd.ExecuteNonQuery();
+                                            saved = true;
 
                                             cmd.Dispose();
 
                                         }
                                     }
                                 }
-                                if (string.IsNullOrEmpty(Password) == false)
+                                if (saved && string.IsNullOrEmpty(Password) == false)
                                 {
                                     using (SqlConnection myconnection1 = new SqlConnection(strconnect))
                                     {
@@ -316,6 +316,8 @@ namespace ParkingSystem.Controllers
                 return RedirectToAction("LogIn", "UserLogin");
             }
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeAssignEmployee(int UserId, int Siteid)
         {
             if (Session["UserName"] != null || Session["UserID"] != null || Session["Designation"] != null || Session["SiteID"] != null || Session["SiteName"] != null)
@@ -354,6 +356,8 @@ namespace ParkingSystem.Controllers
                 return RedirectToAction("LogIn", "UserLogin");
             }
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeAssignEmployeeAll(int UserId, int SiteId)
         {
             try

@@ -13,6 +13,8 @@ namespace ParkingSystem.Controllers
 {
     public partial class EmployeeController : Controller
     {
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeAllocateDevice(int empid, int Siteid1, int deviceid1)
         {
             try
@@ -59,6 +61,10 @@ namespace ParkingSystem.Controllers
 
                     else if (Session["Designation"].ToString() == "Manager")
                     {
+                        if (!BindSiteDetailsByID(UserId).Exists(s => s.EmpSiteID == Convert.ToString(Siteid1)))
+                        {
+                            return RedirectToAction("ViewAllocationDevice");
+                        }
                         using (DeviceCon = new SqlConnection(strconnect))
                         {
                             SqlCommand DevicesqlCmd = new SqlCommand("SP_GetDeassignDevice", DeviceCon)
@@ -89,6 +95,10 @@ namespace ParkingSystem.Controllers
 
                     else if (Session["Designation"].ToString() == "Supervisor")
                     {
+                        if (!BindSiteDetailsByID(UserId).Exists(s => s.EmpSiteID == Convert.ToString(Siteid1)))
+                        {
+                            return RedirectToAction("ViewAllocationDevice");
+                        }
                         using (DeviceCon = new SqlConnection(strconnect))
                         {
                             SqlCommand DevicesqlCmd = new SqlCommand("SP_GetDeassignDevice", DeviceCon)

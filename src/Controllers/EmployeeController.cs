@@ -97,6 +97,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddEmployee(EmployeeModel Employee)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager" || Session["Designation"].ToString() == "Supervisor")
@@ -283,6 +284,7 @@ namespace ParkingSystem.Controllers
         [HttpGet]
         public ActionResult Clear()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
                 EmployeeModel clear = new EmployeeModel();

@@ -152,6 +152,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddInventory(InventoryModel Inventory)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
 
@@ -234,6 +235,7 @@ namespace ParkingSystem.Controllers
 
         public ActionResult Clear()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager")
             {
                 InventoryModel o = new InventoryModel();
@@ -248,6 +250,7 @@ namespace ParkingSystem.Controllers
 
         public ActionResult ClearDistribute()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager")
             {
                 DistributionModel o = new DistributionModel();
@@ -315,6 +318,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult EditInventory(int id, InventoryModel Inventory1)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -417,7 +421,8 @@ namespace ParkingSystem.Controllers
         }
 
 
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteInventory(int id)
         {
             if (Session["UserName"] == null && Session["UserID"] == null && Session["Designation"] == null && Session["SiteID"] == null && Session["SiteName"] == null)
@@ -676,6 +681,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult Distribution(int id, DistributionModel Dist1)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -718,7 +724,7 @@ namespace ParkingSystem.Controllers
                                             GetSiteTotal(id, sitename);
 
                                             Instock1 = Instock - Distotqty;
-                                            if (SiteSUM == 48)
+                                            if (SiteSUM == 0)
                                             {
                                                 Onfield = SUMTotalinventory + Distotqty;
                                             }
@@ -932,7 +938,8 @@ namespace ParkingSystem.Controllers
         }
         ////////////////Delete//////////////////
 
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult Delete(int id, string sitename, string invt, string distq)
         {
             if (Session["UserName"] == null && Session["UserID"] == null && Session["Designation"] == null && Session["SiteID"] == null && Session["SiteName"] == null)

@@ -150,6 +150,8 @@ namespace ParkingSystem.Controllers
         }
 
         //Add 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult Add(LocationModel Location)
         {
             try
@@ -303,6 +305,8 @@ namespace ParkingSystem.Controllers
         }
 
         /*Update The Records*/
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult Update(LocationModel Location)
         {
             try
@@ -385,6 +389,8 @@ namespace ParkingSystem.Controllers
         }
 
         /*Delete Mode*/
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult Delete(int ID)
         {
             try
@@ -618,6 +624,8 @@ namespace ParkingSystem.Controllers
             }
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult AddDistrict(LocationModel Location)
         {
             try
@@ -773,6 +781,8 @@ namespace ParkingSystem.Controllers
         }
 
         /*Update The Records*/
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult UpdateDistrict(LocationModel Location)
         {
             try
@@ -857,6 +867,8 @@ namespace ParkingSystem.Controllers
         }
 
         /*Delete Mode*/
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult DeleteDistrict(int ID)
         {
             try
@@ -1085,6 +1097,8 @@ namespace ParkingSystem.Controllers
         }
 
         //ADD
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult AddCity(LocationModel Location)
         {
             try
@@ -1240,6 +1254,8 @@ namespace ParkingSystem.Controllers
         }
 
         /*Update The Records*/
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult UpdateCity(LocationModel Location)
         {
             try
@@ -1323,6 +1339,8 @@ namespace ParkingSystem.Controllers
         }
 
         /*Delete Mode*/
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult DeleteCity(int ID)
         {
             try
@@ -1812,6 +1830,8 @@ private List<LocationModel> ViewAllArealist()
         }
 
         //ADD
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult AddArea(LocationModel Location)
         {
             try
@@ -1967,6 +1987,8 @@ private List<LocationModel> ViewAllArealist()
         }
 
         /*Update The Records*/
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult UpdateArea(LocationModel Location)
         {
             try
@@ -2051,6 +2073,8 @@ private List<LocationModel> ViewAllArealist()
         }
 
         /*Delete Mode*/
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult DeleteArea(int ID)
         {
             try

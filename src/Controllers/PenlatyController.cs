@@ -173,6 +173,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddPenalty(Penlaty Penlaty1)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -309,6 +310,7 @@ namespace ParkingSystem.Controllers
         [HttpGet]
         public ActionResult Clear()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager")
             {
                 Penlaty Penlaty1 = new Penlaty();
@@ -366,6 +368,7 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
+                    if (!ManagerOwnsPenalty(id)) return RedirectToAction("ViewPenalty");
                     Penlaty penlaty = new Penlaty();
                     using (SqlConnection con = new SqlConnection(strconnect))
                     {
@@ -462,6 +465,7 @@ namespace ParkingSystem.Controllers
                         UserId = Convert.ToInt32(Session["UserID"]);
                         SiteName = Session["SiteName"].ToString();
                         Designation = Session["Designation"].ToString();
+                        if (!ManagerOwnsPenalty(id)) return RedirectToAction("ViewPenalty");
                         ViewBag.SitedeptList = BindSiteDetailsByID(UserId);
                         if (ModelState.IsValid)
                         {
@@ -536,6 +540,7 @@ namespace ParkingSystem.Controllers
         //Close Edit Details
         public ActionResult ClearEdit()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager")
             {
                 Penlaty Penlaty1 = new Penlaty();
@@ -549,8 +554,11 @@ namespace ParkingSystem.Controllers
         }
         #endregion
         #region Delete Penlaty
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeletePenalty(int id)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             Penlaty Penlaty1 = new Penlaty();
             try
             {
@@ -562,6 +570,7 @@ namespace ParkingSystem.Controllers
                         UserId = Convert.ToInt32(Session["UserID"]);
                         SiteName = Session["SiteName"].ToString();
                         Designation = Session["Designation"].ToString();
+                        if (Designation == "Manager" && !ManagerOwnsPenalty(id)) return RedirectToAction("ViewPenalty");
                         using (DeviceCon = new SqlConnection(strconnect))
                         {
                             DeviceCommand = new SqlCommand("SP_DeletePenaltyDetails", DeviceCon);
@@ -632,6 +641,20 @@ namespace ParkingSystem.Controllers
             }
         }
         #endregion
+
+        //A manager may only open, change or delete the penalties of his own sites
+        bool ManagerOwnsPenalty(int id)
+        {
+            using (SqlConnection con = new SqlConnection(strconnect))
+            {
+                SqlCommand cmd = new SqlCommand("SP_GetPenaltyDetailsBYID", con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@ID", id);
+                DataTable dt = new DataTable();
+                new SqlDataAdapter(cmd).Fill(dt);
+                return dt.Rows.Count > 0 && BindSiteDetailsByID(UserId).Exists(s => s.SiteName == dt.Rows[0]["SiteName"].ToString());
+            }
+        }
 
         #region View Penalty Manager
         public List<Penlaty> ViewPenaltyManager(int SiteID11)

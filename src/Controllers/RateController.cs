@@ -125,6 +125,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddRate(Rate Rate)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -357,6 +358,7 @@ namespace ParkingSystem.Controllers
         [HttpGet]
         public ActionResult Clear()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
                 var usr = new Rate();
@@ -622,6 +624,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult EditRate(int id, Rate Rate)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -850,6 +853,7 @@ namespace ParkingSystem.Controllers
 
         public ActionResult ClearEdit()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
                 var usr = new Rate();
@@ -869,7 +873,8 @@ namespace ParkingSystem.Controllers
         }
 
         // Delete Rate
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteRate(int id)
         {
             if (Session["UserName"] != null || Session["UserID"] != null || Session["Designation"] != null || Session["SiteID"] != null || Session["SiteName"] != null)

@@ -224,6 +224,8 @@ namespace ParkingSystem.Controllers
 
 
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult AddDetails(ReceiptNumber Receipt1)
         {
             try
@@ -344,6 +346,8 @@ namespace ParkingSystem.Controllers
         /// Admin-only update of a prefix row. It follows the same fallback and error-log pattern as
         /// AddDetails.
         /// </summary>
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult UpdateDetails(ParkingSystem.Models.ReceiptNumber Receipt1)
         {
             try
@@ -404,6 +408,8 @@ namespace ParkingSystem.Controllers
         /// Admin-only delete by row ID. The result of the insert layer is returned unchanged as
         /// JSON.
         /// </summary>
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public JsonResult DeleteDetails(int ID)
         {
             try

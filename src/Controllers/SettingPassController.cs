@@ -209,6 +209,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddPass(PassModel Pass)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -219,7 +220,7 @@ namespace ParkingSystem.Controllers
                         {
                             ViewBag.Message = "Please Select Site For Pass";
                         }
-                        else if (Pass.VehicesTypes_ID == 48)
+                        else if (Pass.VehicesTypes_ID == 0)
                         {
                             ViewBag.Message = "Please Select Vehicle Type For Pass";
                         }
@@ -293,7 +294,7 @@ namespace ParkingSystem.Controllers
                         {
                             ViewBag.Message = "Please Select Site For Pass";
                         }
-                        else if (Pass.VehicesTypes_ID == 48)
+                        else if (Pass.VehicesTypes_ID == 0)
                         {
                             ViewBag.Message = "Please Select Vehicle Type For Pass";
                         }
@@ -391,6 +392,7 @@ namespace ParkingSystem.Controllers
         [HttpGet]
         public ActionResult Clear() //clear the view
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
 
             if ((Session["Designation"].ToString() == "Admin") || (Session["Designation"].ToString() == "Manager"))
             {
@@ -450,6 +452,7 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
 
+                    if (!ManagerOwnsPass(id)) return RedirectToAction("ViewPass");
                     PassModel Pass = new PassModel();
                     using (SqlConnection con = new SqlConnection(strconnect))
                     {
@@ -491,6 +494,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult EditPass(int id, PassModel Pass1)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
 
@@ -555,6 +559,7 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
 
+                    if (!ManagerOwnsPass(id)) return RedirectToAction("ViewPass");
                     ViewBag.SitedeptList = BindSiteDetailsByID(UserId);
                     ViewBag.VehicleTypeList = BindVehiclesTypes();
                     if (ModelState.IsValid)
@@ -631,6 +636,7 @@ namespace ParkingSystem.Controllers
         }
         public ActionResult ClearEdit() //clear the view
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if ((Session["Designation"].ToString() == "Admin") || (Session["Designation"].ToString() == "Manager"))
             {
                 var ModelPass = new PassModel();
@@ -644,6 +650,8 @@ namespace ParkingSystem.Controllers
         }
 
         //Delete Pass
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeletePass(int id)
         {
             var ModelPass = new PassModel();
@@ -660,6 +668,7 @@ namespace ParkingSystem.Controllers
                             UserId = Convert.ToInt32(Session["UserID"]);
                             SiteName = Session["SiteName"].ToString();
                             Designation = Session["Designation"].ToString();
+                            if (Designation == "Manager" && !ManagerOwnsPass(id)) return RedirectToAction("ViewPass");
 
                             using (DeviceCon = new SqlConnection(strconnect))
                             {
@@ -736,6 +745,20 @@ namespace ParkingSystem.Controllers
                 }
                 cn.Close();
                 return modelDD;
+            }
+        }
+
+        //A manager may only open, change or delete the passes of his own sites
+        bool ManagerOwnsPass(int id)
+        {
+            using (SqlConnection con = new SqlConnection(strconnect))
+            {
+                SqlCommand cmd = new SqlCommand("SP_GetPassDetailsByID", con);
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.Parameters.AddWithValue("@PassID", id);
+                DataTable dt = new DataTable();
+                new SqlDataAdapter(cmd).Fill(dt);
+                return dt.Rows.Count > 0 && BindSiteDetailsByID(UserId).Exists(s => s.SiteNames == dt.Rows[0]["SiteName"].ToString());
             }
         }
 

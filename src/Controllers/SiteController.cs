@@ -77,6 +77,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddSite(SiteModel Site)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
 
             {
@@ -376,6 +377,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult EditSite(int id, SiteModel Site1)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
 
             {
@@ -564,7 +566,8 @@ namespace ParkingSystem.Controllers
         #endregion
 
         #region Delete Site
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteSite(int id)
         {
             if (Session["UserName"] != null || Session["UserID"] != null || Session["Designation"] != null || Session["SiteID"] != null || Session["SiteName"] != null)

@@ -63,6 +63,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddTax(TaxModel Tax)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -132,6 +133,7 @@ namespace ParkingSystem.Controllers
         [HttpGet]
         public ActionResult Clear()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
                 TaxModel Tax = new TaxModel();
@@ -180,6 +182,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult EditTax(int id, TaxModel Tax)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -243,6 +246,7 @@ namespace ParkingSystem.Controllers
         }
         public ActionResult ClearEdit()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
                 TaxModel Tax = new TaxModel();
@@ -251,8 +255,11 @@ namespace ParkingSystem.Controllers
             }
             return RedirectToAction("LogIn", "UserLogin");
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteTax(int id)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             TaxModel Tax = new TaxModel();
             try
             {

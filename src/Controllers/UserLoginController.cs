@@ -176,7 +176,8 @@ namespace ParkingSystem.Controllers
                         }
                         else
                         {
-                            SqlConnection cons = new SqlConnection(strconnect);
+                            using (SqlConnection cons = new SqlConnection(strconnect))
+                            {
                             SqlCommand cmds = new SqlCommand("SP_AdminAuthentication", cons);
                             cmds.CommandType = CommandType.StoredProcedure;
                             SqlDataAdapter sdes = new SqlDataAdapter(cmds);
@@ -219,6 +220,7 @@ namespace ParkingSystem.Controllers
                             }                           
                             ViewBag.Message = "Please Check User Name Or Password";
                             cons.Close();
+                            }
                         }
                     }
                 }
@@ -526,6 +528,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult ChangePassword(ChangePasswordModel ChangePassword)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             #region
             try
             {

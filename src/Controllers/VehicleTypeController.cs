@@ -150,6 +150,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult AddVehicleType(VehicleType VehicleType)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
                 if (Session["Designation"].ToString() == ("Admin"))
@@ -285,6 +286,7 @@ namespace ParkingSystem.Controllers
         [HttpGet]
         public ActionResult Clear()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == ("Admin") || Session["Designation"].ToString() == ("Manager"))
             {
                 VehicleType VehicleType = new VehicleType();
@@ -350,6 +352,7 @@ namespace ParkingSystem.Controllers
         [HttpPost]
         public ActionResult EditVehicleType(int id, VehicleType VehicleType)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             try
             {
 
@@ -433,6 +436,7 @@ namespace ParkingSystem.Controllers
 
         public ActionResult ClearEdit()
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == ("Admin") || Session["Designation"].ToString() == ("Manager"))
             {
                 VehicleType VehicleType = new VehicleType();
@@ -447,8 +451,11 @@ namespace ParkingSystem.Controllers
 
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult DeleteVehicleType(int id)
         {
+            if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             VehicleType products = new VehicleType();
             try
             {

@@ -88,7 +88,7 @@ namespace ParkingSystem.Models
                     Rate Sitedetail = new Rate()
                     {
                       
-                        SiteType = dt.Rows[0]["SiteType"].ToString()
+                        SiteType = dt.Rows[i]["SiteType"].ToString()
                     };
                     objSite.Add(Sitedetail);
                 }

@@ -29,10 +29,10 @@ function rateSiteChanged(url) {
     });
 }
 
-// Add pass: VehicesTypes_ID follows the chosen vehicle type; 48 stands for "none chosen".
+// Add pass: VehicesTypes_ID follows the chosen vehicle type; 0 stands for "none chosen".
 function passVehicleChanged(select) {
     var option = select.options[select.selectedIndex];
-    document.getElementById('VehicesTypes_ID').value = option ? option.getAttribute('data-id') : '48';
+    document.getElementById('VehicesTypes_ID').value = option ? option.getAttribute('data-id') : '0';
 }
 
 // Receipt numbers (needs a global receiptBase, "/ReceiptNo/"): the form saves through the JSON

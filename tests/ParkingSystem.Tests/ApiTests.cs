@@ -48,7 +48,7 @@ namespace ParkingSystem.Tests
             Assert.Contains("Pass Details Save Successfully", await admin.Post("SettingPass/AddPass", ("Pass_Name", Pass),
                 ("SiteNames", SiteName), ("Vehicle_Type", Car), ("VehicesTypes_ID", carId), ("Pass_Validity", "Monthly"), ("Amount", "500")));
             Assert.Contains("Receipt Initial Details Save Successfully",
-                await admin.Post("ReceiptNo/AddDetails", ("SiteName", SiteName), ("ReceiptNumbers", Prefix)));
+                await admin.PostFrom("ReceiptNo/ViewReceiptNum", "ReceiptNo/AddDetails", ("SiteName", SiteName), ("ReceiptNumbers", Prefix)));
         }
 
         public Task DisposeAsync() => Task.CompletedTask;

@@ -81,6 +81,18 @@ namespace ParkingSystem.Tests
         }
 
         [Fact]
+        public async Task OperatorWithoutDeviceCannotEnterCustomer()
+        {
+            var s = await CustomerSetup.Make();
+            var list = await s.Admin.Get("Employee/ViewAllocationDevice");
+            var deAllocate = Regex.Match(DeviceTests.Row(list, s.Email), "action=\"/([^\"]*)\"").Groups[1].Value;
+            await s.Admin.Submit(list, System.Net.WebUtility.HtmlDecode(deAllocate));
+
+            Assert.Contains("No Device Allocated To You At This Site", await s.Enter(s.Vehicle(1)));
+            Assert.DoesNotContain("<td>" + s.Vehicle(1) + "</td>", await s.Search(s.Vehicle(1)));
+        }
+
+        [Fact]
         public async Task VehicleStillParkedPlaceholderOrIncompleteFormIsNotSaved()
         {
             var s = await CustomerSetup.Make();

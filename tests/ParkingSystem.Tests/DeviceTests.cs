@@ -75,7 +75,9 @@ namespace ParkingSystem.Tests
             Assert.Contains("<td>Renamed handheld</td>", row);
             Assert.Contains("<td>Inactive</td>", row);
 
-            await portal.Get("Device/DeleteDevice/" + id);
+            await portal.Forge("Device/DeleteDevice/" + id);
+            Assert.NotNull(await DeviceId(portal, imei));
+            await portal.Submit(await portal.Get("Device/ViewDevice"), "Device/DeleteDevice/" + id);
             Assert.Equal("/Device/ViewDevice", portal.LastPath);
             Assert.Null(await DeviceId(portal, imei));
         }
@@ -116,15 +118,35 @@ namespace ParkingSystem.Tests
 
             var row = Row(await portal.Get("Employee/ViewAllocationDevice"), imei);
             Assert.Contains("<td>Allocated</td>", row);
-            var link = Regex.Match(row, "href=\"([^\"]*DeAllocateDevice[^\"]*)\"").Groups[1].Value.Replace("&amp;", "&");
-            Assert.Equal("/Employee/DeAllocateDevice?empid=" + userId + "&Siteid1=" + siteId + "&deviceid1=" + deviceId, link);
+            var link = "Employee/DeAllocateDevice?empid=" + userId + "&Siteid1=" + siteId + "&deviceid1=" + deviceId;
+            await portal.Forge(link);
+            Assert.Contains("<td>Allocated</td>", Row(await portal.Get("Employee/ViewAllocationDevice"), imei));
 
-            var list = await portal.Get(link.TrimStart('/'));
+            var list = await portal.Submit(await portal.Get("Employee/ViewAllocationDevice"), link);
             Assert.Equal("/Employee/ViewAllocationDevice", portal.LastPath);
             row = Row(list, imei);
             Assert.Contains("<td>De-allocated</td>", row);
             Assert.DoesNotContain("DeAllocateDevice", row);
             Assert.Contains("\"DeviceID\":" + deviceId + ",", await portal.Post("Employee/BindDeviceBySite", ("Sitename", site)));
+        }
+
+        [Fact]
+        public async Task ManagerCannotListOrDeAllocateTheDevicesOfAnotherSite()
+        {
+            var admin = await Portal.Admin();
+            var site = Portal.Unique("DevSite");
+            var siteId = await SitesUsers.AddSite(admin, site);
+            var userId = await SitesUsers.AddUser(admin, Portal.Unique("devop"));
+            await SitesUsers.Allocate(admin, userId, siteId);
+            var (imei, deviceId) = await NewDevice(admin, site);
+            Assert.Equal("Device Allocated Successfully", await Allocate(admin, site, deviceId, userId));
+            var managerName = Portal.Unique("devmgr");
+            await SitesUsers.Allocate(admin, await SitesUsers.AddUser(admin, managerName, "Manager"), await SitesUsers.AddSite(admin, Portal.Unique("DevSite")));
+            var manager = await SitesUsers.LogIn(managerName + "@test.local", Portal.MailedPassword(managerName + "@test.local"));
+
+            Assert.DoesNotContain(imei, await manager.Get("Device/GetRecord?SiteID1=" + siteId));
+            await manager.PostFrom("Location/ViewState", $"Employee/DeAllocateDevice?empid={userId}&Siteid1={siteId}&deviceid1={deviceId}");
+            Assert.Contains("<td>Allocated</td>", Row(await admin.Get("Employee/ViewAllocationDevice"), imei));
         }
 
         [Fact]
@@ -142,7 +164,7 @@ namespace ParkingSystem.Tests
             Assert.Equal("Device Allocated Successfully", await Allocate(portal, site, first, userId));
             Assert.Equal("Device Assigned Already To User", await Allocate(portal, site, second, userId));
 
-            await portal.Get($"Employee/DeAllocateDevice?empid={userId}&Siteid1={siteId}&deviceid1={first}");
+            await portal.Submit(await portal.Get("Employee/ViewAllocationDevice"), $"Employee/DeAllocateDevice?empid={userId}&Siteid1={siteId}&deviceid1={first}");
             Assert.Equal("Device Allocated Successfully", await Allocate(portal, site, second, userId));
         }
     }

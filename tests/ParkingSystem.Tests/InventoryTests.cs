@@ -38,7 +38,7 @@ namespace ParkingSystem.Tests
 
         static string Link(string row, string action)
         {
-            return Regex.Match(row, "href=\"/([^\"]*" + action + "[^\"]*)\"").Groups[1].Value.Replace("&amp;", "&");
+            return Regex.Match(row, "(?:href|action)=\"/([^\"]*" + action + "[^\"]*)\"").Groups[1].Value.Replace("&amp;", "&");
         }
 
         [Fact]
@@ -56,7 +56,9 @@ namespace ParkingSystem.Tests
             Assert.Equal("/Inventory/ViewInventory", portal.LastPath);
             Assert.Equal(new[] { 12, 12, 0, 0, 12 }, await Stock(portal, name));
 
-            await portal.Get("Inventory/DeleteInventory/" + id);
+            await portal.Forge("Inventory/DeleteInventory/" + id);
+            Assert.Contains("<td>" + name + "</td>", await portal.Get("Inventory/ViewInventory"));
+            await portal.Submit(await portal.Get("Inventory/ViewInventory"), "Inventory/DeleteInventory/" + id);
             Assert.Equal("/Inventory/ViewInventory", portal.LastPath);
             Assert.DoesNotContain("<td>" + name + "</td>", await portal.Get("Inventory/ViewInventory"));
         }
@@ -98,12 +100,26 @@ namespace ParkingSystem.Tests
 
             page = await portal.Get("Inventory/Distribution/" + id);
             Assert.Contains("class=\"distributed\">6<", page);
-            await portal.Get(Link(DeviceTests.Row(page, site), "Delete"));
+            await portal.Forge(Link(DeviceTests.Row(page, site), "Delete"));
+            Assert.Equal(new[] { 10, 4, 5, 1, 10 }, await Stock(portal, name));
+            await portal.Submit(page, Link(DeviceTests.Row(page, site), "Delete"));
             Assert.Equal("/Inventory/ViewInventory", portal.LastPath);
             Assert.Equal(new[] { 10, 9, 0, 1, 10 }, await Stock(portal, name));
 
             await portal.Get("Inventory/ClearDistribute");
             Assert.Equal("/Inventory/ViewInventory", portal.LastPath);
+        }
+
+        [Fact]
+        public async Task SiteHoldingFortyEightUnitsKeepsThemWhenMoreAreDistributed()
+        {
+            var portal = await Portal.Admin();
+            var site = Portal.Unique("DevSite");
+            await SitesUsers.AddSite(portal, site);
+            var (_, id) = await NewItem(portal, 60);
+            Assert.Equal("Distribution Details Save Successfully", DeviceTests.Message(await Distribute(portal, id, site, 48, 60)));
+            Assert.Equal("Distribution Details  Update Successfully", DeviceTests.Message(await Distribute(portal, id, site, 2, 60)));
+            Assert.Contains("<td>" + site + "</td><td class=\"siteqty\">50</td>", await portal.Get("Inventory/Distribution/" + id));
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace ParkingSystem.Tests
     {
         static async Task<string> Json(Portal portal, string action, params (string, string)[] fields)
         {
-            var body = await portal.Post("Location/" + action, fields);
+            var body = await portal.PostFrom("Location/ViewState", "Location/" + action, fields);
             Assert.Equal(System.Net.HttpStatusCode.OK, portal.LastStatus);
             return body;
         }
@@ -71,6 +71,9 @@ namespace ParkingSystem.Tests
                 await Message(portal, "Update", ("State_ID", id), ("State_Name", renamed)));
             Assert.Equal(id, await RowId(portal, "ViewState", renamed));
 
+            await portal.Forge("Location/Delete", ("ID", id));
+            await portal.Forge("Location/Update", ("State_ID", id), ("State_Name", state));
+            Assert.Equal(id, await RowId(portal, "ViewState", renamed));
             Assert.Equal("State Details Deleted Successfully", await Message(portal, "Delete", ("ID", id)));
             Assert.Null(await RowId(portal, "ViewState", renamed));
         }
@@ -152,9 +155,9 @@ namespace ParkingSystem.Tests
         public async Task DuplicateNameIsNotSaved()
         {
             var (portal, state, district) = await WithDistrict();
-            Assert.NotEqual("\"State Details Save Successfully\"", await portal.Post("Location/Add", ("State_Name", state)));
+            Assert.NotEqual("\"State Details Save Successfully\"", await Json(portal, "Add", ("State_Name", state)));
             Assert.NotEqual("\"District Details Save Successfully\"",
-                await portal.Post("Location/AddDistrict", ("District_Name", district), ("State_Name", state)));
+                await Json(portal, "AddDistrict", ("District_Name", district), ("State_Name", state)));
 
             var html = await portal.Get("Location/ViewState");
             Assert.Single(Regex.Matches(html, "<td>" + Regex.Escape(state) + "</td>"));

@@ -18,16 +18,12 @@ namespace ParkingSystem.Tests
             return name;
         }
 
-        /// <summary>A new vehicle type and the id the pass form carries for it (48 means "none chosen", so never that one).</summary>
+        /// <summary>A new vehicle type and the id the pass form carries for it.</summary>
         static async Task<(string, string)> AddVehicleType(Portal admin)
         {
-            while (true)
-            {
-                var name = Portal.Unique("MsCar");
-                Assert.Contains("VehicleType Details Save Successfully", await admin.Post("VehicleType/AddVehicleType", ("Vehicles_Type", name), ("Description", "test")));
-                var id = Regex.Match(await admin.Get("SettingPass/AddPass"), "data-id=\"(\\d+)\" *>" + Regex.Escape(name) + "<").Groups[1].Value;
-                if (id != "48") return (name, id);
-            }
+            var name = Portal.Unique("MsCar");
+            Assert.Contains("VehicleType Details Save Successfully", await admin.Post("VehicleType/AddVehicleType", ("Vehicles_Type", name), ("Description", "test")));
+            return (name, Regex.Match(await admin.Get("SettingPass/AddPass"), "data-id=\"(\\d+)\" *>" + Regex.Escape(name) + "<").Groups[1].Value);
         }
 
         /// <summary>The value the form field shows.</summary>
@@ -55,7 +51,10 @@ namespace ParkingSystem.Tests
             Assert.Equal(id, SitesUsers.IdOf(list, name + "x").ToString());
             Assert.Contains("changed", list);
 
-            list = await admin.Get("VehicleType/DeleteVehicleType/" + id);
+            await admin.Forge("VehicleType/DeleteVehicleType/" + id);
+            list = await admin.Get("VehicleType/ViewVehicleType");
+            Assert.Contains(name, list);
+            list = await admin.Submit(list, "VehicleType/DeleteVehicleType/" + id);
             Assert.DoesNotContain(name, list);
         }
 
@@ -81,7 +80,10 @@ namespace ParkingSystem.Tests
             Assert.Contains("<td>" + car + "</td><td>FlatRate</td><td>25.00</td><td>5</td>", list);
             Assert.Contains("Inactive", SitesUsers.RowWith(list, site));
 
-            list = await admin.Get("Rate/DeleteRate/" + id);
+            await admin.Forge("Rate/DeleteRate/" + id);
+            list = await admin.Get("Rate/ViewRate");
+            Assert.Contains(site, list);
+            list = await admin.Submit(list, "Rate/DeleteRate/" + id);
             Assert.DoesNotContain(site, list);
         }
 
@@ -115,7 +117,7 @@ namespace ParkingSystem.Tests
                 ("FreeMinute", "15"), ("NightCharge", "55"), ("Status", "True"), ("StartTime", "09:30:00 PM - 07:00:00 AM"));
             Assert.Contains("<td>09:30 PM</td><td>07:00 AM</td>", SitesUsers.RowWith(list, site));
 
-            Assert.DoesNotContain(site, await admin.Get("Rate/DeleteRate/" + id));
+            Assert.DoesNotContain(site, await admin.Submit(await admin.Get("Rate/ViewRate"), "Rate/DeleteRate/" + id));
         }
 
         [Fact]
@@ -130,11 +132,7 @@ namespace ParkingSystem.Tests
                 Assert.Contains("Flat Rate Details Save Successfully", await admin.Post("Rate/AddRate", ("SiteName", site), ("Vehicle_Type", car), ("SiteType", "FlatRate"), ("RateAmounts", "10"), ("FreeMinute", "0")));
             }
             var sites = await admin.Get("Site/ViewSite");
-            var managerName = Portal.Unique("MsMgr");
-            var managerId = await SitesUsers.AddUser(admin, managerName, "Manager");
-            await SitesUsers.Allocate(admin, managerId, SitesUsers.IdOf(sites, mine));
-            var manager = await SitesUsers.LogIn(managerName + "@test.local", Portal.MailedPassword(managerName + "@test.local"));
-            Assert.NotNull(manager);
+            var manager = await ManagerOf(admin, SitesUsers.IdOf(sites, mine));
 
             var list = await manager.Get("Rate/ViewRate");
             Assert.Contains("<td>" + mine + "</td>", list);
@@ -142,6 +140,41 @@ namespace ParkingSystem.Tests
             Assert.DoesNotContain("DeleteRate", list);
             Assert.Contains("<td>" + mine + "</td>", await manager.Get("Rate/GetRateDetails?SiteID1=" + SitesUsers.IdOf(sites, mine)));
             Assert.DoesNotContain(other, await manager.Get("Rate/GetRateDetails?SiteID1=" + SitesUsers.IdOf(sites, other)));
+        }
+
+        /// <summary>A new manager allocated to the site, logged in.</summary>
+        static async Task<Portal> ManagerOf(Portal admin, int siteId)
+        {
+            var managerName = Portal.Unique("MsMgr");
+            await SitesUsers.Allocate(admin, await SitesUsers.AddUser(admin, managerName, "Manager"), siteId);
+            var manager = await SitesUsers.LogIn(managerName + "@test.local", Portal.MailedPassword(managerName + "@test.local"));
+            Assert.NotNull(manager);
+            return manager;
+        }
+
+        [Fact]
+        public async Task ManagerCannotOpenChangeOrDeleteThePenaltiesAndPassesOfAnotherSite()
+        {
+            var admin = await Portal.Admin();
+            var mine = await AddSite(admin, "FlatRate");
+            var other = await AddSite(admin, "FlatRate");
+            var (car, carId) = await AddVehicleType(admin);
+            var penalty = Portal.Unique("MsPen");
+            var pass = Portal.Unique("MsPass");
+            Assert.Contains("Penlaty Details Save Successfully", await admin.Post("Penlaty/AddPenalty", ("PenaltyName", penalty), ("SiteName", other), ("Charges", "100"), ("Reason", "r"), ("Description", "d")));
+            Assert.Contains("Pass Details Save Successfully", await admin.Post("SettingPass/AddPass", ("Pass_Name", pass), ("SiteNames", other), ("Vehicle_Type", car), ("VehicesTypes_ID", carId), ("Pass_Validity", "Monthly"), ("Amount", "500")));
+            var penaltyId = SitesUsers.IdOf(await admin.Get("Penlaty/ViewPenalty"), penalty).ToString();
+            var passId = SitesUsers.IdOf(await admin.Get("SettingPass/ViewPass"), pass).ToString();
+            var manager = await ManagerOf(admin, SitesUsers.IdOf(await admin.Get("Site/ViewSite"), mine));
+
+            Assert.DoesNotContain(penalty, await manager.Get("Penlaty/EditPenalty/" + penaltyId));
+            Assert.DoesNotContain(pass, await manager.Get("SettingPass/EditPass/" + passId));
+            await manager.Post("Penlaty/EditPenalty/" + penaltyId, ("PenaltyName", penalty + "x"), ("SiteName", mine), ("Charges", "1"), ("Reason", "r"));
+            await manager.Post("SettingPass/EditPass/" + passId, ("Pass_Name", pass + "x"), ("SiteNames", mine), ("Vehicle_Type", car), ("Pass_Validity", "Monthly"), ("Amount", "1"));
+            await manager.PostFrom("Location/ViewState", "Penlaty/DeletePenalty/" + penaltyId);
+            await manager.PostFrom("Location/ViewState", "SettingPass/DeletePass/" + passId);
+            Assert.Contains("<td>" + penalty + "</td><td>" + other + "</td>", await admin.Get("Penlaty/ViewPenalty"));
+            Assert.Contains("<td>" + pass + "</td><td>" + other + "</td>", await admin.Get("SettingPass/ViewPass"));
         }
 
         [Fact]
@@ -159,7 +192,10 @@ namespace ParkingSystem.Tests
             Assert.Equal("/Tax/ViewTax", admin.LastPath);
             Assert.Contains("<td>12.0000</td><td>cess</td>", SitesUsers.RowWith(list, name + "x"));
 
-            Assert.DoesNotContain(name, await admin.Get("Tax/DeleteTax/" + id));
+            await admin.Forge("Tax/DeleteTax/" + id);
+            list = await admin.Get("Tax/ViewTax");
+            Assert.Contains(name, list);
+            Assert.DoesNotContain(name, await admin.Submit(list, "Tax/DeleteTax/" + id));
         }
 
         [Fact]
@@ -180,7 +216,10 @@ namespace ParkingSystem.Tests
             Assert.Equal("/Penlaty/ViewPenalty", admin.LastPath);
             Assert.Contains("<td>" + moved + "</td><td>150.00</td><td>wrong lane</td>", SitesUsers.RowWith(list, name + "x"));
 
-            Assert.DoesNotContain(name, await admin.Get("Penlaty/DeletePenalty/" + id));
+            await admin.Forge("Penlaty/DeletePenalty/" + id);
+            list = await admin.Get("Penlaty/ViewPenalty");
+            Assert.Contains(name, list);
+            Assert.DoesNotContain(name, await admin.Submit(list, "Penlaty/DeletePenalty/" + id));
         }
 
         [Fact]
@@ -201,7 +240,10 @@ namespace ParkingSystem.Tests
             Assert.Equal("/SettingPass/ViewPass", admin.LastPath);
             Assert.Contains("<td>Quarterly</td><td>90</td><td>1200.00</td>", SitesUsers.RowWith(list, name + "x"));
 
-            Assert.DoesNotContain(name, await admin.Get("SettingPass/DeletePass/" + id));
+            await admin.Forge("SettingPass/DeletePass/" + id);
+            list = await admin.Get("SettingPass/ViewPass");
+            Assert.Contains(name, list);
+            Assert.DoesNotContain(name, await admin.Submit(list, "SettingPass/DeletePass/" + id));
         }
 
         [Fact]
@@ -226,16 +268,18 @@ namespace ParkingSystem.Tests
             var prefix = Portal.Unique("R");
             Assert.Contains("\"SiteName\":\"" + site + "\"", await admin.Post("ReceiptNo/BindSite"));
 
-            Assert.Equal("\"Receipt Initial Details Save Successfully\"", await admin.Post("ReceiptNo/AddDetails", ("ReceiptNumbers", prefix), ("SiteName", site)));
+            Assert.Equal("\"Receipt Initial Details Save Successfully\"", await admin.PostFrom("ReceiptNo/ViewReceiptNum", "ReceiptNo/AddDetails", ("ReceiptNumbers", prefix), ("SiteName", site)));
             var id = SitesUsers.IdOf(await admin.Get("ReceiptNo/ViewReceiptNum"), prefix).ToString();
             var record = await admin.Post("ReceiptNo/GetDetails", ("ID", id));
             Assert.Contains("\"ReceiptNumbers\":\"" + prefix + "\"", record);
             Assert.Contains("\"SiteName\":\"" + site + "\"", record);
 
-            Assert.Equal("\"Receipt Initial Details Update Successfully\"", await admin.Post("ReceiptNo/UpdateDetails", ("ReceiptNo_ID", id), ("ReceiptNumbers", prefix + "X"), ("SiteName", moved)));
+            Assert.Equal("\"Receipt Initial Details Update Successfully\"", await admin.PostFrom("ReceiptNo/ViewReceiptNum", "ReceiptNo/UpdateDetails", ("ReceiptNo_ID", id), ("ReceiptNumbers", prefix + "X"), ("SiteName", moved)));
             Assert.Contains("<td>" + prefix + "X</td><td>" + moved + "</td>", await admin.Get("ReceiptNo/ViewReceiptNum"));
 
-            Assert.Equal("\"Receipt Initial Details Deleted Successfully\"", await admin.Post("ReceiptNo/DeleteDetails", ("ID", id)));
+            await admin.Forge("ReceiptNo/DeleteDetails", ("ID", id));
+            Assert.Contains(prefix, await admin.Get("ReceiptNo/ViewReceiptNum"));
+            Assert.Equal("\"Receipt Initial Details Deleted Successfully\"", await admin.PostFrom("ReceiptNo/ViewReceiptNum", "ReceiptNo/DeleteDetails", ("ID", id)));
             Assert.DoesNotContain(prefix, await admin.Get("ReceiptNo/ViewReceiptNum"));
         }
 
@@ -267,8 +311,8 @@ namespace ParkingSystem.Tests
             Assert.Single(Regex.Matches(await admin.Get("Rate/ViewRate"), "<td>" + Regex.Escape(site) + "</td>"));
 
             // A site keeps one receipt-number series: the second one is not saved.
-            Assert.Equal("\"Receipt Initial Details Save Successfully\"", await admin.Post("ReceiptNo/AddDetails", ("ReceiptNumbers", "A" + tax), ("SiteName", site)));
-            await admin.Post("ReceiptNo/AddDetails", ("ReceiptNumbers", "B" + tax), ("SiteName", site));
+            Assert.Equal("\"Receipt Initial Details Save Successfully\"", await admin.PostFrom("ReceiptNo/ViewReceiptNum", "ReceiptNo/AddDetails", ("ReceiptNumbers", "A" + tax), ("SiteName", site)));
+            await admin.PostFrom("ReceiptNo/ViewReceiptNum", "ReceiptNo/AddDetails", ("ReceiptNumbers", "B" + tax), ("SiteName", site));
             var receipts = await admin.Get("ReceiptNo/ViewReceiptNum");
             Assert.Contains("A" + tax, receipts);
             Assert.DoesNotContain("B" + tax, receipts);
@@ -287,13 +331,15 @@ namespace ParkingSystem.Tests
                 ("Rate/AddRate", "Please Select Vehicle_Type", new[] { ("SiteName", site), ("Vehicle_Type", "Please Select Vehicle_Type"), ("SiteType", "FlatRate"), ("RateAmounts", "10"), ("FreeMinute", "0") }),
                 ("Penlaty/AddPenalty", "Please Select Site For Pass", new[] { ("PenaltyName", name), ("SiteName", "Please Select Site"), ("Charges", "100"), ("Reason", "r") }),
                 ("SettingPass/AddPass", "Please Select Site For Pass", new[] { ("Pass_Name", name), ("SiteNames", "Please Select Site"), ("Vehicle_Type", car), ("VehicesTypes_ID", carId), ("Pass_Validity", "Monthly"), ("Amount", "1") }),
-                ("SettingPass/AddPass", "Please Select Vehicle Type For Pass", new[] { ("Pass_Name", name), ("SiteNames", site), ("Vehicle_Type", "Select Vehicle Type"), ("VehicesTypes_ID", "48"), ("Pass_Validity", "Monthly"), ("Amount", "1") }),
+                ("SettingPass/AddPass", "Please Select Vehicle Type For Pass", new[] { ("Pass_Name", name), ("SiteNames", site), ("Vehicle_Type", "Select Vehicle Type"), ("VehicesTypes_ID", "0"), ("Pass_Validity", "Monthly"), ("Amount", "1") }),
                 ("SettingPass/AddPass", "Please Select Validity For Pass", new[] { ("Pass_Name", name), ("SiteNames", site), ("Vehicle_Type", car), ("VehicesTypes_ID", carId), ("Pass_Validity", "Select Pass Validity"), ("Amount", "1") }),
             };
             foreach (var (path, message, fields) in cases)
             {
                 Assert.Contains("<p class=\"message\">" + message + "</p>", await admin.Post(path, fields));
             }
+            // A rate form with no amount comes back with its drop-downs filled.
+            Assert.Contains("value=\"" + site + "\">", await admin.Post("Rate/AddRate", ("SiteName", site), ("Vehicle_Type", car), ("SiteType", "FlatRate")));
             Assert.DoesNotContain(site, await admin.Get("Rate/ViewRate"));
             Assert.DoesNotContain(name, await admin.Get("Penlaty/ViewPenalty"));
             Assert.DoesNotContain(name, await admin.Get("SettingPass/ViewPass"));

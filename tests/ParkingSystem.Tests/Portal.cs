@@ -40,6 +40,36 @@ namespace ParkingSystem.Tests
             return await Read(await client.PostAsync(path, form));
         }
 
+        /// <summary>The anti-forgery token in the page's forms.</summary>
+        public static string Token(string html)
+        {
+            return Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)\"").Groups[1].Value;
+        }
+
+        /// <summary>Posts as the page's script does: with the anti-forgery token the page carries.</summary>
+        public async Task<string> PostFrom(string page, string path, params (string, string)[] fields)
+        {
+            var token = Token(await Get(page));
+            Assert.NotEmpty(token);
+            return await Post(path, fields.Append(("__RequestVerificationToken", token)).ToArray());
+        }
+
+        /// <summary>Clicks the page's button whose form posts to the path (a delete or de-allocation), token included.</summary>
+        public async Task<string> Submit(string html, string path)
+        {
+            var form = Regex.Matches(html, "<form action=\"([^\"]*)\" method=\"post\"[^>]*><input name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]*)\"")
+                .FirstOrDefault(m => WebUtility.HtmlDecode(m.Groups[1].Value) == "/" + path);
+            Assert.True(form != null, "No form posts to " + path);
+            return await Post(path, ("__RequestVerificationToken", form.Groups[2].Value));
+        }
+
+        /// <summary>What a page of another site can make the browser send to the path: a GET, and a post without the token.</summary>
+        public async Task Forge(string path, params (string, string)[] fields)
+        {
+            await Get(fields.Length == 0 ? path : path + "?" + string.Join("&", fields.Select(f => f.Item1 + "=" + Uri.EscapeDataString(f.Item2))));
+            await Post(path, fields);
+        }
+
         async Task<string> Read(HttpResponseMessage response)
         {
             LastStatus = response.StatusCode;

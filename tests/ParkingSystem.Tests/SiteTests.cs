@@ -138,7 +138,10 @@ namespace ParkingSystem.Tests
             var name = Portal.Unique("Site");
             var id = await SitesUsers.AddSite(admin, name);
 
-            await admin.Get("Site/DeleteSite/" + id);
+            await admin.Forge("Site/DeleteSite/" + id);
+            var list = await admin.Get("Site/ViewSite");
+            Assert.DoesNotContain("Inactive", SitesUsers.RowWith(list, name));
+            await admin.Submit(list, "Site/DeleteSite/" + id);
             Assert.Equal("/Site/ViewSite", admin.LastPath);
             Assert.Contains("Inactive", SitesUsers.RowWith(await admin.Get("Site/ViewSite"), name));
             Assert.DoesNotContain(name, await admin.Get("SiteReport/ViewSiteReport"));

@@ -56,7 +56,10 @@ namespace ParkingSystem.Tests
             var email = name + "@test.local";
             var password = Portal.MailedPassword(email);
 
-            await admin.Get("Employee/DeleteEmployee/" + id);
+            await admin.Forge("Employee/DeleteEmployee/" + id);
+            var list = await admin.Get("Employee/ViewEmployee");
+            Assert.DoesNotContain("Inactive", SitesUsers.RowWith(list, email));
+            await admin.Submit(list, "Employee/DeleteEmployee/" + id);
             Assert.Equal("/Employee/ViewEmployee", admin.LastPath);
             Assert.Contains("Inactive", SitesUsers.RowWith(await admin.Get("Employee/ViewEmployee"), email));
             Assert.Null(await SitesUsers.LogIn(email, password));
@@ -83,9 +86,14 @@ namespace ParkingSystem.Tests
             Assert.Contains("Your Designation is: Operator", mail);
             Assert.Contains(siteName, mail);
 
-            var operatorUser = await SitesUsers.LogIn(email, Portal.MailedPassword(email));
+            var password = Portal.MailedPassword(email);
+            var operatorUser = await SitesUsers.LogIn(email, password);
             Assert.NotNull(operatorUser);
             Assert.Contains(name + " (Operator, " + siteName + ")", await operatorUser.Get("Home/Index"));
+
+            // The same site again saves nothing, so no new password is mailed.
+            await SitesUsers.Allocate(admin, id, site);
+            Assert.Equal(password, Portal.MailedPassword(email));
         }
 
         [Fact]
@@ -102,7 +110,10 @@ namespace ParkingSystem.Tests
             await SitesUsers.Allocate(admin, id, firstId, secondId);
             var password = Portal.MailedPassword(email);
 
-            await admin.Get("Employee/DeAssignEmployee?UserId=" + id + "&Siteid=" + firstId);
+            var deAssign = "Employee/DeAssignEmployee?UserId=" + id + "&Siteid=" + firstId;
+            await admin.Forge(deAssign);
+            Assert.Contains(first, await admin.Get("Employee/BindAllotedsite?ID=" + id));
+            await admin.Submit(await admin.Get("Employee/UserAllocationSite"), deAssign);
             Assert.Equal("/Employee/UserAllocationSite", admin.LastPath);
             var allocated = await admin.Get("Employee/BindAllotedsite?ID=" + id);
             Assert.DoesNotContain(first, allocated);
@@ -112,7 +123,7 @@ namespace ParkingSystem.Tests
             Assert.Contains("Active", SitesUsers.RowWith(list, second));
             Assert.NotNull(await SitesUsers.LogIn(email, password));
 
-            await admin.Get("Employee/DeAssignEmployeeAll?UserId=" + id + "&SiteId=0");
+            await admin.Submit(await admin.Get("Employee/UserAllocationSite"), "Employee/DeAssignEmployeeAll?UserId=" + id + "&SiteId=0");
             Assert.Equal("[]", await admin.Get("Employee/BindAllotedsite?ID=" + id));
             Assert.Null(await SitesUsers.LogIn(email, password));
         }
