@@ -75,7 +75,7 @@ namespace ParkingSystem.Tests
             Assert.Contains("<td>Renamed handheld</td>", row);
             Assert.Contains("<td>Inactive</td>", row);
 
-            await portal.Forge("Device/DeleteDevice/" + id);
+            await portal.WithoutToken("Device/DeleteDevice/" + id);
             Assert.NotNull(await DeviceId(portal, imei));
             await portal.Submit(await portal.Get("Device/ViewDevice"), "Device/DeleteDevice/" + id);
             Assert.Equal("/Device/ViewDevice", portal.LastPath);
@@ -119,7 +119,7 @@ namespace ParkingSystem.Tests
             var row = Row(await portal.Get("Employee/ViewAllocationDevice"), imei);
             Assert.Contains("<td>Allocated</td>", row);
             var link = "Employee/DeAllocateDevice?empid=" + userId + "&Siteid1=" + siteId + "&deviceid1=" + deviceId;
-            await portal.Forge(link);
+            await portal.WithoutToken(link);
             Assert.Contains("<td>Allocated</td>", Row(await portal.Get("Employee/ViewAllocationDevice"), imei));
 
             var list = await portal.Submit(await portal.Get("Employee/ViewAllocationDevice"), link);

@@ -56,7 +56,7 @@ namespace ParkingSystem.Tests
             Assert.Equal("/Inventory/ViewInventory", portal.LastPath);
             Assert.Equal(new[] { 12, 12, 0, 0, 12 }, await Stock(portal, name));
 
-            await portal.Forge("Inventory/DeleteInventory/" + id);
+            await portal.WithoutToken("Inventory/DeleteInventory/" + id);
             Assert.Contains("<td>" + name + "</td>", await portal.Get("Inventory/ViewInventory"));
             await portal.Submit(await portal.Get("Inventory/ViewInventory"), "Inventory/DeleteInventory/" + id);
             Assert.Equal("/Inventory/ViewInventory", portal.LastPath);
@@ -100,7 +100,7 @@ namespace ParkingSystem.Tests
 
             page = await portal.Get("Inventory/Distribution/" + id);
             Assert.Contains("class=\"distributed\">6<", page);
-            await portal.Forge(Link(DeviceTests.Row(page, site), "Delete"));
+            await portal.WithoutToken(Link(DeviceTests.Row(page, site), "Delete"));
             Assert.Equal(new[] { 10, 4, 5, 1, 10 }, await Stock(portal, name));
             await portal.Submit(page, Link(DeviceTests.Row(page, site), "Delete"));
             Assert.Equal("/Inventory/ViewInventory", portal.LastPath);

@@ -71,8 +71,8 @@ namespace ParkingSystem.Tests
                 await Message(portal, "Update", ("State_ID", id), ("State_Name", renamed)));
             Assert.Equal(id, await RowId(portal, "ViewState", renamed));
 
-            await portal.Forge("Location/Delete", ("ID", id));
-            await portal.Forge("Location/Update", ("State_ID", id), ("State_Name", state));
+            await portal.WithoutToken("Location/Delete", ("ID", id));
+            await portal.WithoutToken("Location/Update", ("State_ID", id), ("State_Name", state));
             Assert.Equal(id, await RowId(portal, "ViewState", renamed));
             Assert.Equal("State Details Deleted Successfully", await Message(portal, "Delete", ("ID", id)));
             Assert.Null(await RowId(portal, "ViewState", renamed));

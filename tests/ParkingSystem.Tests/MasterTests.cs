@@ -51,7 +51,7 @@ namespace ParkingSystem.Tests
             Assert.Equal(id, SitesUsers.IdOf(list, name + "x").ToString());
             Assert.Contains("changed", list);
 
-            await admin.Forge("VehicleType/DeleteVehicleType/" + id);
+            await admin.WithoutToken("VehicleType/DeleteVehicleType/" + id);
             list = await admin.Get("VehicleType/ViewVehicleType");
             Assert.Contains(name, list);
             list = await admin.Submit(list, "VehicleType/DeleteVehicleType/" + id);
@@ -80,7 +80,7 @@ namespace ParkingSystem.Tests
             Assert.Contains("<td>" + car + "</td><td>FlatRate</td><td>25.00</td><td>5</td>", list);
             Assert.Contains("Inactive", SitesUsers.RowWith(list, site));
 
-            await admin.Forge("Rate/DeleteRate/" + id);
+            await admin.WithoutToken("Rate/DeleteRate/" + id);
             list = await admin.Get("Rate/ViewRate");
             Assert.Contains(site, list);
             list = await admin.Submit(list, "Rate/DeleteRate/" + id);
@@ -192,7 +192,7 @@ namespace ParkingSystem.Tests
             Assert.Equal("/Tax/ViewTax", admin.LastPath);
             Assert.Contains("<td>12.0000</td><td>cess</td>", SitesUsers.RowWith(list, name + "x"));
 
-            await admin.Forge("Tax/DeleteTax/" + id);
+            await admin.WithoutToken("Tax/DeleteTax/" + id);
             list = await admin.Get("Tax/ViewTax");
             Assert.Contains(name, list);
             Assert.DoesNotContain(name, await admin.Submit(list, "Tax/DeleteTax/" + id));
@@ -216,7 +216,7 @@ namespace ParkingSystem.Tests
             Assert.Equal("/Penlaty/ViewPenalty", admin.LastPath);
             Assert.Contains("<td>" + moved + "</td><td>150.00</td><td>wrong lane</td>", SitesUsers.RowWith(list, name + "x"));
 
-            await admin.Forge("Penlaty/DeletePenalty/" + id);
+            await admin.WithoutToken("Penlaty/DeletePenalty/" + id);
             list = await admin.Get("Penlaty/ViewPenalty");
             Assert.Contains(name, list);
             Assert.DoesNotContain(name, await admin.Submit(list, "Penlaty/DeletePenalty/" + id));
@@ -240,7 +240,7 @@ namespace ParkingSystem.Tests
             Assert.Equal("/SettingPass/ViewPass", admin.LastPath);
             Assert.Contains("<td>Quarterly</td><td>90</td><td>1200.00</td>", SitesUsers.RowWith(list, name + "x"));
 
-            await admin.Forge("SettingPass/DeletePass/" + id);
+            await admin.WithoutToken("SettingPass/DeletePass/" + id);
             list = await admin.Get("SettingPass/ViewPass");
             Assert.Contains(name, list);
             Assert.DoesNotContain(name, await admin.Submit(list, "SettingPass/DeletePass/" + id));
@@ -277,7 +277,7 @@ namespace ParkingSystem.Tests
             Assert.Equal("\"Receipt Initial Details Update Successfully\"", await admin.PostFrom("ReceiptNo/ViewReceiptNum", "ReceiptNo/UpdateDetails", ("ReceiptNo_ID", id), ("ReceiptNumbers", prefix + "X"), ("SiteName", moved)));
             Assert.Contains("<td>" + prefix + "X</td><td>" + moved + "</td>", await admin.Get("ReceiptNo/ViewReceiptNum"));
 
-            await admin.Forge("ReceiptNo/DeleteDetails", ("ID", id));
+            await admin.WithoutToken("ReceiptNo/DeleteDetails", ("ID", id));
             Assert.Contains(prefix, await admin.Get("ReceiptNo/ViewReceiptNum"));
             Assert.Equal("\"Receipt Initial Details Deleted Successfully\"", await admin.PostFrom("ReceiptNo/ViewReceiptNum", "ReceiptNo/DeleteDetails", ("ID", id)));
             Assert.DoesNotContain(prefix, await admin.Get("ReceiptNo/ViewReceiptNum"));

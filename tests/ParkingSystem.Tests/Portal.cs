@@ -63,8 +63,8 @@ namespace ParkingSystem.Tests
             return await Post(path, ("__RequestVerificationToken", form.Groups[2].Value));
         }
 
-        /// <summary>What a page of another site can make the browser send to the path: a GET, and a post without the token.</summary>
-        public async Task Forge(string path, params (string, string)[] fields)
+        /// <summary>A GET of the path (as a link), then a post to it without the page's token.</summary>
+        public async Task WithoutToken(string path, params (string, string)[] fields)
         {
             await Get(fields.Length == 0 ? path : path + "?" + string.Join("&", fields.Select(f => f.Item1 + "=" + Uri.EscapeDataString(f.Item2))));
             await Post(path, fields);

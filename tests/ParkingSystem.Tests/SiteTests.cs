@@ -138,7 +138,7 @@ namespace ParkingSystem.Tests
             var name = Portal.Unique("Site");
             var id = await SitesUsers.AddSite(admin, name);
 
-            await admin.Forge("Site/DeleteSite/" + id);
+            await admin.WithoutToken("Site/DeleteSite/" + id);
             var list = await admin.Get("Site/ViewSite");
             Assert.DoesNotContain("Inactive", SitesUsers.RowWith(list, name));
             await admin.Submit(list, "Site/DeleteSite/" + id);

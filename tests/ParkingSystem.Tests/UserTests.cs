@@ -56,7 +56,7 @@ namespace ParkingSystem.Tests
             var email = name + "@test.local";
             var password = Portal.MailedPassword(email);
 
-            await admin.Forge("Employee/DeleteEmployee/" + id);
+            await admin.WithoutToken("Employee/DeleteEmployee/" + id);
             var list = await admin.Get("Employee/ViewEmployee");
             Assert.DoesNotContain("Inactive", SitesUsers.RowWith(list, email));
             await admin.Submit(list, "Employee/DeleteEmployee/" + id);
@@ -111,7 +111,7 @@ namespace ParkingSystem.Tests
             var password = Portal.MailedPassword(email);
 
             var deAssign = "Employee/DeAssignEmployee?UserId=" + id + "&Siteid=" + firstId;
-            await admin.Forge(deAssign);
+            await admin.WithoutToken(deAssign);
             Assert.Contains(first, await admin.Get("Employee/BindAllotedsite?ID=" + id));
             await admin.Submit(await admin.Get("Employee/UserAllocationSite"), deAssign);
             Assert.Equal("/Employee/UserAllocationSite", admin.LastPath);
