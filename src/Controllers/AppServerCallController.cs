@@ -56,7 +56,7 @@ namespace ParkingSystem.Controllers
                     if (appUserLogin.checkAppUserExistsOrNot(emailID, ref errmsg))
                     {
                         aPIMainData.Message = "App user exists";
-                        aPIMainData.ShResult = 200;
+                        aPIMainData.ShResult = (int)ResponseCodeAPI.Success;
                     }
                     else
                     {

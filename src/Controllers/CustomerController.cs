@@ -149,9 +149,9 @@ namespace ParkingSystem.Controllers
                     if (dt.Rows.Count > 0)
                     {
                         CustomerModel cs = new CustomerModel();
-                        ViewBag.SiteName = Convert.ToString(dt.Rows[0]["SiteName"].ToString());
-                        ViewBag.SiteType = Convert.ToString(dt.Rows[0]["SiteTypename"].ToString());
-                        ViewBag.Device = Convert.ToString(dt.Rows[0]["DeviceName"].ToString());
+                        ViewBag.SiteName = dt.Rows[0]["SiteName"].ToString();
+                        ViewBag.SiteType = dt.Rows[0]["SiteTypename"].ToString();
+                        ViewBag.Device = dt.Rows[0]["DeviceName"].ToString();
                         DEVICEID = Convert.ToInt32(dt.Rows[0]["DeviceID"].ToString());
                     }
                     else

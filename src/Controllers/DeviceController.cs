@@ -410,7 +410,7 @@ namespace ParkingSystem.Controllers
                         SCon.Open();
                         if (ST.Rows.Count > 0)
                         {
-                            ViewBag.Total = Convert.ToString(ST.Rows[0]["TotalCount"].ToString());
+                            ViewBag.Total = ST.Rows[0]["TotalCount"].ToString();
                         }
                         SCon.Close();
 
@@ -856,7 +856,7 @@ namespace ParkingSystem.Controllers
                     #region if Device Avalble for manager
                     if (ST.Rows.Count > 0)
                     {
-                        ViewBag.Total = Convert.ToString(ST.Rows[0]["TotalCount"].ToString());
+                        ViewBag.Total = ST.Rows[0]["TotalCount"].ToString();
                     }
                     #endregion
                     SCon.Close();                                     
@@ -1106,15 +1106,15 @@ namespace ParkingSystem.Controllers
                         #region if Device Avalble For Operartor
                         if (dt.Rows.Count > 0)
                         {
-                            ViewBag.DeviceName = Convert.ToString(dt.Rows[0]["DeviceName"].ToString());
-                            ViewBag.IMEINumber = Convert.ToString(dt.Rows[0]["IMEINumber"].ToString());
-                            ViewBag.SerialNumber = Convert.ToString(dt.Rows[0]["SerialNumber"].ToString());
-                            ViewBag.Unique_Identification_No = Convert.ToString(dt.Rows[0]["UniqueIdentificationNo"].ToString());
-                            ViewBag.ModelName = Convert.ToString(dt.Rows[0]["ModelName"].ToString());
-                            ViewBag.Companyname = Convert.ToString(dt.Rows[0]["Companyname"].ToString());
-                            ViewBag.SIMNumber = Convert.ToString(dt.Rows[0]["MobileNumber"].ToString());
-                            ViewBag.SiteName = Convert.ToString(dt.Rows[0]["SiteName"].ToString());
-                            ViewBag.SiteType = Convert.ToString(dt.Rows[0]["SiteTypename"].ToString());
+                            ViewBag.DeviceName = dt.Rows[0]["DeviceName"].ToString();
+                            ViewBag.IMEINumber = dt.Rows[0]["IMEINumber"].ToString();
+                            ViewBag.SerialNumber = dt.Rows[0]["SerialNumber"].ToString();
+                            ViewBag.Unique_Identification_No = dt.Rows[0]["UniqueIdentificationNo"].ToString();
+                            ViewBag.ModelName = dt.Rows[0]["ModelName"].ToString();
+                            ViewBag.Companyname = dt.Rows[0]["Companyname"].ToString();
+                            ViewBag.SIMNumber = dt.Rows[0]["MobileNumber"].ToString();
+                            ViewBag.SiteName = dt.Rows[0]["SiteName"].ToString();
+                            ViewBag.SiteType = dt.Rows[0]["SiteTypename"].ToString();
                                                         
                         }
                         #endregion
@@ -1191,14 +1191,14 @@ namespace ParkingSystem.Controllers
                         #region If Operator Information Match
                         if (dt.Rows.Count > 0)
                         {
-                            ViewBag.UserName1 = Convert.ToString(dt.Rows[0]["User_Name"].ToString());
-                            ViewBag.EmailID1 = Convert.ToString(dt.Rows[0]["Email_ID"].ToString());
-                            ViewBag.MobileNo1 = Convert.ToString(dt.Rows[0]["Mobil_No"].ToString());
-                            ViewBag.Designation11 = Convert.ToString(dt.Rows[0]["User_Type"].ToString());
-                            ViewBag.UserAddress = Convert.ToString(dt.Rows[0]["UserAddress"].ToString());
-                            ViewBag.SiteName1 = Convert.ToString(dt.Rows[0]["Site_Name"].ToString());
-                            ViewBag.SiteType1 = Convert.ToString(dt.Rows[0]["SiteTypename"].ToString());
-                            ViewBag.SiteAddress = Convert.ToString(dt.Rows[0]["SiteAddress"].ToString());
+                            ViewBag.UserName1 = dt.Rows[0]["User_Name"].ToString();
+                            ViewBag.EmailID1 = dt.Rows[0]["Email_ID"].ToString();
+                            ViewBag.MobileNo1 = dt.Rows[0]["Mobil_No"].ToString();
+                            ViewBag.Designation11 = dt.Rows[0]["User_Type"].ToString();
+                            ViewBag.UserAddress = dt.Rows[0]["UserAddress"].ToString();
+                            ViewBag.SiteName1 = dt.Rows[0]["Site_Name"].ToString();
+                            ViewBag.SiteType1 = dt.Rows[0]["SiteTypename"].ToString();
+                            ViewBag.SiteAddress = dt.Rows[0]["SiteAddress"].ToString();
                            
 
                         }

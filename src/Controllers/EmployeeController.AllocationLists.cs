@@ -138,8 +138,8 @@ namespace ParkingSystem.Controllers
                     UserName = Session["UserName"].ToString();
                     UserId = Convert.ToInt32(Session["UserID"]);
                     SiteID = Convert.ToInt32(Session["SiteID"]);
-                    SiteName = (string)Session["SiteName"].ToString();
-                    Designation1 = (string)Session["Designation"].ToString();
+                    SiteName = Session["SiteName"].ToString();
+                    Designation1 = Session["Designation"].ToString();
                     EmployeeModel ulogin = new EmployeeModel();
 
                     ModelState.Clear();
@@ -173,8 +173,8 @@ namespace ParkingSystem.Controllers
                     UserName = Session["UserName"].ToString();
                     UserId =Convert.ToInt32(Session["UserID"]);
                     SiteID = Convert.ToInt32(Session["SiteID"]);
-                    SiteName = (string)Session["SiteName"].ToString();
-                    Designation1 = (string)Session["Designation"].ToString();
+                    SiteName = Session["SiteName"].ToString();
+                    Designation1 = Session["Designation"].ToString();
                     EmployeeModel ulogin = new EmployeeModel();
 
                     ModelState.Clear();
@@ -219,7 +219,7 @@ namespace ParkingSystem.Controllers
 
                     if (dtrecords.Rows.Count > 0)
                     {
-                        ViewBag.Total = Convert.ToString(dtrecords.Rows[0]["TotalCount"].ToString());
+                        ViewBag.Total = dtrecords.Rows[0]["TotalCount"].ToString();
                        
                     }
                     con.Close();

@@ -377,10 +377,10 @@ namespace ParkingSystem.Controllers
                 if (dataTable.Rows.Count > 0)
                 {
 
-                    DevEmail = Convert.ToString(dataTable.Rows[0]["UserEmail_ID"].ToString());
-                    DevPassword = Convert.ToString(dataTable.Rows[0]["Password"].ToString());
-                    DevHost = Convert.ToString(dataTable.Rows[0]["Host"].ToString());
-                    DevPort = Convert.ToString(dataTable.Rows[0]["PortNumber"].ToString());
+                    DevEmail = dataTable.Rows[0]["UserEmail_ID"].ToString();
+                    DevPassword = dataTable.Rows[0]["Password"].ToString();
+                    DevHost = dataTable.Rows[0]["Host"].ToString();
+                    DevPort = dataTable.Rows[0]["PortNumber"].ToString();
 
 
                 }

@@ -341,7 +341,7 @@ public List<EmployeeModel> ViewEmployeeByManger(int SiteId)
                     Con.Open();
                     if (dt1.Rows.Count > 0)
                     {
-                        ViewBag.Total = Convert.ToString(dt1.Rows[0]["TotalCount"].ToString());
+                        ViewBag.Total = dt1.Rows[0]["TotalCount"].ToString();
                     }
                     Con.Close();
                     SqlCommand ActiveComCmd = new SqlCommand("SP_GetActiveCountBySiteID", Con);

@@ -40,11 +40,11 @@ namespace ParkingSystem.Controllers
                                 Emp.Mobile_No = dt1.Rows[0]["Mobil_No"].ToString();
                                 Emp.Document = dt1.Rows[0]["VerifyDocument"].ToString();
                                 Emp.Designation = dt1.Rows[0]["User_Type"].ToString();
-                                Emp.Gender = Convert.ToString(dt1.Rows[0]["Gender"].ToString());
+                                Emp.Gender = dt1.Rows[0]["Gender"].ToString();
                                 Emp.Address = dt1.Rows[0]["Address"].ToString();
                                 Emp.Description = dt1.Rows[0]["Description"].ToString();
                                 Emp.Status = dt1.Rows[0]["Status"].ToString();
-                                Emp.Emp_Birth_Date = Convert.ToString(dt1.Rows[0]["Birth_Date"].ToString());
+                                Emp.Emp_Birth_Date = dt1.Rows[0]["Birth_Date"].ToString();
                             }
                             connection.Close();
                         }
@@ -74,11 +74,11 @@ namespace ParkingSystem.Controllers
                                 Emp.Mobile_No = dt1.Rows[0]["Mobil_No"].ToString();
                                 Emp.Document = dt1.Rows[0]["VerifyDocument"].ToString();
                                 Emp.Designation = dt1.Rows[0]["User_Type"].ToString();
-                                Emp.Gender = Convert.ToString(dt1.Rows[0]["Gender"].ToString());
+                                Emp.Gender = dt1.Rows[0]["Gender"].ToString();
                                 Emp.Address = dt1.Rows[0]["Address"].ToString();
                                 Emp.Description = dt1.Rows[0]["Description"].ToString();
                                 Emp.Status = dt1.Rows[0]["Status"].ToString();
-                                Emp.Emp_Birth_Date = Convert.ToString(dt1.Rows[0]["Birth_Date"].ToString());
+                                Emp.Emp_Birth_Date = dt1.Rows[0]["Birth_Date"].ToString();
                             }
                             connection.Close();
                         }
@@ -109,11 +109,11 @@ namespace ParkingSystem.Controllers
                                 Emp.Mobile_No = dt1.Rows[0]["Mobil_No"].ToString();
                                 Emp.Document = dt1.Rows[0]["VerifyDocument"].ToString();
                                 Emp.Designation = dt1.Rows[0]["User_Type"].ToString();
-                                Emp.Gender = Convert.ToString(dt1.Rows[0]["Gender"].ToString());
+                                Emp.Gender = dt1.Rows[0]["Gender"].ToString();
                                 Emp.Address = dt1.Rows[0]["Address"].ToString();
                                 Emp.Description = dt1.Rows[0]["Description"].ToString();
                                 Emp.Status = dt1.Rows[0]["Status"].ToString();
-                                Emp.Emp_Birth_Date = Convert.ToString(dt1.Rows[0]["Birth_Date"].ToString());
+                                Emp.Emp_Birth_Date = dt1.Rows[0]["Birth_Date"].ToString();
                             }
                             connection.Close();
                         }

@@ -400,7 +400,7 @@ namespace ParkingSystem.Controllers
 
                     if (dt.Rows.Count > 0)
                     {
-                        ViewBag.Total = Convert.ToString(dt.Rows[0]["TotalCount"].ToString());
+                        ViewBag.Total = dt.Rows[0]["TotalCount"].ToString();
                     }
                     con.Close();
 

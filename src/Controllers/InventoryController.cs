@@ -576,7 +576,7 @@ namespace ParkingSystem.Controllers
                         if (dt.Rows.Count == 0)
                         {
                             SUMTotalinventory = Convert.ToInt32(dt.Rows[0]["SUMProductQunty"].ToString());
-                            ViewBag.TotalInventory = Convert.ToString(dt.Rows[0]["SUMProductQunty"].ToString());
+                            ViewBag.TotalInventory = dt.Rows[0]["SUMProductQunty"].ToString();
                         }
                         else if (dt.Rows[0]["SUMProductQunty"].ToString() == "")
                         {
@@ -585,7 +585,7 @@ namespace ParkingSystem.Controllers
                         }
                         else
                         {
-                            ViewBag.TotalInventory = Convert.ToString(dt.Rows[0]["SUMProductQunty"].ToString());
+                            ViewBag.TotalInventory = dt.Rows[0]["SUMProductQunty"].ToString();
                             SUMTotalinventory = Convert.ToInt32(dt.Rows[0]["SUMProductQunty"].ToString());
                         }
                         con.Close();

@@ -137,7 +137,7 @@ namespace ParkingSystem.Controllers
                 {
                     LocationModel obj = new LocationModel();
                     obj.State_ID = Convert.ToInt32(dtviewstate.Rows[i]["State_ID"].ToString());
-                    obj.State_Name = Convert.ToString(dtviewstate.Rows[i]["State_Name"].ToString());
+                    obj.State_Name = dtviewstate.Rows[i]["State_Name"].ToString();
                     obj.State_Status1 = Convert.ToBoolean(dtviewstate.Rows[i]["Status"]);
                     obj.State_Status = Convert.ToString(dtviewstate.Rows[i]["Status"]);
                     objState.Add(obj);
@@ -546,8 +546,8 @@ namespace ParkingSystem.Controllers
                 {
                     LocationModel obj = new LocationModel();
                     obj.District_ID = Convert.ToInt32(dtviewstate.Rows[i]["Dist_ID"].ToString());
-                    obj.District_Name = Convert.ToString(dtviewstate.Rows[i]["Dist_Name"].ToString());
-                    obj.State_Name = Convert.ToString(dtviewstate.Rows[i]["State_Name"].ToString());
+                    obj.District_Name = dtviewstate.Rows[i]["Dist_Name"].ToString();
+                    obj.State_Name = dtviewstate.Rows[i]["State_Name"].ToString();
                     obj.District_Status1 = Convert.ToBoolean(dtviewstate.Rows[i]["Status"]);
                     obj.District_Status = Convert.ToString(dtviewstate.Rows[i]["Status"]);
                     objState.Add(obj);
@@ -1021,8 +1021,8 @@ namespace ParkingSystem.Controllers
                 {
                     LocationModel obj = new LocationModel();
                     obj.City_ID = Convert.ToInt32(dtviewstate.Rows[i]["City_ID"].ToString());
-                    obj.City_Name = Convert.ToString(dtviewstate.Rows[i]["City_Name"].ToString());
-                    obj.District_Name = Convert.ToString(dtviewstate.Rows[i]["DistrictName"].ToString());
+                    obj.City_Name = dtviewstate.Rows[i]["City_Name"].ToString();
+                    obj.District_Name = dtviewstate.Rows[i]["DistrictName"].ToString();
                     obj.City_Status1 = Convert.ToBoolean(dtviewstate.Rows[i]["Status"]);
                     obj.City_Status = Convert.ToString(dtviewstate.Rows[i]["Status"]);
                     objState.Add(obj);
@@ -1494,10 +1494,10 @@ private List<LocationModel> ViewAllArealist()
                 {
                     LocationModel obj = new LocationModel();
                     obj.Area_ID = Convert.ToInt32(dtviewstate.Rows[i]["AreaID"].ToString());
-                    obj.Address = Convert.ToString(dtviewstate.Rows[i]["AreaName"].ToString());
-                    obj.City_Name = Convert.ToString(dtviewstate.Rows[i]["CityName"].ToString());
-                    obj.District_Name = Convert.ToString(dtviewstate.Rows[i]["DistrictName"].ToString());
-                    obj.State_Name = Convert.ToString(dtviewstate.Rows[i]["StateName"].ToString());
+                    obj.Address = dtviewstate.Rows[i]["AreaName"].ToString();
+                    obj.City_Name = dtviewstate.Rows[i]["CityName"].ToString();
+                    obj.District_Name = dtviewstate.Rows[i]["DistrictName"].ToString();
+                    obj.State_Name = dtviewstate.Rows[i]["StateName"].ToString();
                     obj.Status1 = Convert.ToBoolean(dtviewstate.Rows[i]["Status"]);
                     obj.Status = Convert.ToString(dtviewstate.Rows[i]["Status"]);
                     objState.Add(obj);

@@ -195,8 +195,8 @@ namespace ParkingSystem.Controllers
                                 DeviceCommand.Parameters.AddWithValue("@Extra_Hour_Charge", Rate.ExtraHourCharges);
                                 DeviceCommand.Parameters.AddWithValue("@Night_Charge", Rate.NightCharge);
                                 string[] words = Rate.StartTime.Split('-');
-                                string start = words[0].ToString();
-                                string end = words[1].ToString();
+                                string start = words[0];
+                                string end = words[1];
                                 DeviceCommand.Parameters.AddWithValue("@Night_Charge_Start_Time", start);
                                 DeviceCommand.Parameters.AddWithValue("@Night_Charge_End_Time", end);
                                 DeviceCommand.Parameters.AddWithValue("@CreatedByID", UserId);
@@ -296,8 +296,8 @@ namespace ParkingSystem.Controllers
                                 DeviceCommand.Parameters.AddWithValue("@Extra_Hour_Charge", Rate.ExtraHourCharges);
                                 DeviceCommand.Parameters.AddWithValue("@Night_Charge", Rate.NightCharge);
                                 string[] words = Rate.StartTime.Split('-');
-                                string start = words[0].ToString();
-                                string end = words[1].ToString();
+                                string start = words[0];
+                                string end = words[1];
                                 DeviceCommand.Parameters.AddWithValue("@Night_Charge_Start_Time", start);
                                 DeviceCommand.Parameters.AddWithValue("@Night_Charge_End_Time", end);
                                 DeviceCommand.Parameters.AddWithValue("@CreatedByID", UserId);
@@ -687,19 +687,18 @@ namespace ParkingSystem.Controllers
                                     if (check1[i] != ' ')
                                         count++;
                                 }
-                                int flag = count;
-                                if (flag == 18)
+                                if (count == 18)
                                 {
                                     DateTime dt1 = Convert.ToDateTime(Rate.StartTime);
                                     DateTime dt2 = Convert.ToDateTime(Rate.EndTime);
                                     command.Parameters.AddWithValue("@Night_Charge_Start_Time", dt1);
                                     command.Parameters.AddWithValue("@Night_Charge_End_Time", dt2);
                                 }
-                                else if (flag > 18)
+                                else if (count > 18)
                                 {
                                     string[] words = Rate.StartTime.Split('-');
-                                    string start = words[0].ToString();
-                                    string end = words[1].ToString();
+                                    string start = words[0];
+                                    string end = words[1];
                                     command.Parameters.AddWithValue("@Night_Charge_Start_Time", start);
                                     command.Parameters.AddWithValue("@Night_Charge_End_Time", end);
                                 }
@@ -786,19 +785,18 @@ namespace ParkingSystem.Controllers
                                     if (check1[i] != ' ')
                                         count++;
                                 }
-                                int flag = count;
-                                if (flag == 18)
+                                if (count == 18)
                                 {
                                     DateTime dt1 = Convert.ToDateTime(Rate.StartTime);
                                     DateTime dt2 = Convert.ToDateTime(Rate.EndTime);
                                     command.Parameters.AddWithValue("@Night_Charge_Start_Time", dt1);
                                     command.Parameters.AddWithValue("@Night_Charge_End_Time", dt2);
                                 }
-                                else if (flag > 18)
+                                else if (count > 18)
                                 {
                                     string[] words = Rate.StartTime.Split('-');
-                                    string start = words[0].ToString();
-                                    string end = words[1].ToString();
+                                    string start = words[0];
+                                    string end = words[1];
                                     command.Parameters.AddWithValue("@Night_Charge_Start_Time", start);
                                     command.Parameters.AddWithValue("@Night_Charge_End_Time", end);
                                 }

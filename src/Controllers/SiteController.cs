@@ -261,7 +261,7 @@ namespace ParkingSystem.Controllers
                     sda1.Fill(dt1);
                     if (dt1.Rows.Count > 0)
                     {
-                        ViewBag.Total = Convert.ToString(dt1.Rows[0]["TotalCount"].ToString());
+                        ViewBag.Total = dt1.Rows[0]["TotalCount"].ToString();
                     }
                     con.Close();
 
@@ -351,8 +351,8 @@ namespace ParkingSystem.Controllers
                                 obj.GSTNumber = dt.Rows[0]["GSTNumber"].ToString();
                                 obj.Address = dt.Rows[0]["Address"].ToString();
                                 obj.Description = dt.Rows[0]["Description"].ToString();
-                                obj.StartDate = Convert.ToString(dt.Rows[0]["Start_Date"].ToString());
-                                obj.EndDate = Convert.ToString(dt.Rows[0]["End_Date"].ToString());
+                                obj.StartDate = dt.Rows[0]["Start_Date"].ToString();
+                                obj.EndDate = dt.Rows[0]["End_Date"].ToString();
                                 obj.Status = dt.Rows[0]["Status"].ToString();
                             }
                             con.Close();
@@ -732,7 +732,7 @@ namespace ParkingSystem.Controllers
                     sda1.Fill(dt1);
                     if (dt1.Rows.Count > 0)
                     {
-                        ViewBag.Total = Convert.ToString(dt1.Rows[0]["TotalCount"].ToString());
+                        ViewBag.Total = dt1.Rows[0]["TotalCount"].ToString();
                     }
                     con.Close();
 

@@ -295,10 +295,10 @@ namespace ParkingSystem.Controllers
                 sda.Fill(dt);
                 if (dt.Rows.Count > 0)
                 {
-                    DevEmail = Convert.ToString(dt.Rows[0]["UserEmail_ID"].ToString());
-                    DevPassword = Convert.ToString(dt.Rows[0]["Password"].ToString());
-                    DevHost = Convert.ToString(dt.Rows[0]["Host"].ToString());
-                    DevPort = Convert.ToString(dt.Rows[0]["PortNumber"].ToString());
+                    DevEmail = dt.Rows[0]["UserEmail_ID"].ToString();
+                    DevPassword = dt.Rows[0]["Password"].ToString();
+                    DevHost = dt.Rows[0]["Host"].ToString();
+                    DevPort = dt.Rows[0]["PortNumber"].ToString();
                 }
                 cons.Close();
             }

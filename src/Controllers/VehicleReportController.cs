@@ -193,7 +193,7 @@ namespace ParkingSystem.Controllers
                 sqlCons.Close();
                 if (dtbls.Rows.Count > 0)
                 {
-                    ViewBag.TotalAmount = Convert.ToString(dtbls.Rows[0]["ParkAmount"].ToString());
+                    ViewBag.TotalAmount = dtbls.Rows[0]["ParkAmount"].ToString();
                 }
             }
 
@@ -376,7 +376,7 @@ namespace ParkingSystem.Controllers
                         sqlCons.Close();
                         if (dtbls.Rows.Count > 0)
                         {
-                            ViewBag.TotalAmount = Convert.ToString(dtbls.Rows[0]["ParkAmount"].ToString());
+                            ViewBag.TotalAmount = dtbls.Rows[0]["ParkAmount"].ToString();
                         }
                     }
                     return View("ViewVehicleReport");
@@ -531,7 +531,7 @@ namespace ParkingSystem.Controllers
                         sqlCons.Close();
                         if (dtbls.Rows.Count > 0)
                         {
-                            ViewBag.TotalAmount = Convert.ToString(dtbls.Rows[0]["ParkAmount"].ToString());
+                            ViewBag.TotalAmount = dtbls.Rows[0]["ParkAmount"].ToString();
                         }
                     }
                     return View("_PartialVehicleReport");
@@ -682,10 +682,10 @@ namespace ParkingSystem.Controllers
                 sda.Fill(dtbl);
                 if (dtbl.Rows.Count > 0)
                 {
-                    this.DevEmail = Convert.ToString(dtbl.Rows[0]["UserEmail_ID"].ToString());
-                    this.DevPassword= Convert.ToString(dtbl.Rows[0]["Password"].ToString());
-                    this.DevHost = Convert.ToString(dtbl.Rows[0]["Host"].ToString());
-                    this.DevPort = Convert.ToString(dtbl.Rows[0]["PortNumber"].ToString());
+                    this.DevEmail = dtbl.Rows[0]["UserEmail_ID"].ToString();
+                    this.DevPassword= dtbl.Rows[0]["Password"].ToString();
+                    this.DevHost = dtbl.Rows[0]["Host"].ToString();
+                    this.DevPort = dtbl.Rows[0]["PortNumber"].ToString();
                 }                
                 sqlCon.Close();
             }

@@ -82,9 +82,9 @@ namespace ParkingSystem.Models
                     // The value is converted to a string and then parsed. A DBNull becomes an
                     // empty string, which makes Convert.ToInt32 throw a FormatException.
                     SM.User_ID = Convert.ToInt32(dt.Rows[i]["User_ID"].ToString());
-                    SM.User_Name = Convert.ToString(dt.Rows[i]["User_Name"].ToString());
-                    SM.Email_Id = Convert.ToString(dt.Rows[i]["Email_ID"].ToString());
-                    SM.Usertype = Convert.ToString(dt.Rows[i]["User_Type"].ToString());
+                    SM.User_Name = dt.Rows[i]["User_Name"].ToString();
+                    SM.Email_Id = dt.Rows[i]["Email_ID"].ToString();
+                    SM.Usertype = dt.Rows[i]["User_Type"].ToString();
                     // Status is taken as text, so a bit column arrives as "True" or "False".
                     SM.Status = Convert.ToString(dt.Rows[i]["Status"]);
                     StateModel.Add(SM);

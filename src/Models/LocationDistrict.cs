@@ -38,7 +38,7 @@ namespace ParkingSystem.Models
                 {
                     LocationModel SM = new LocationModel();
                     SM.State_ID = Convert.ToInt32(dt.Rows[i]["State_ID"].ToString());
-                    SM.State_Name = Convert.ToString(dt.Rows[i]["State_Name"].ToString());
+                    SM.State_Name = dt.Rows[i]["State_Name"].ToString();
                     StateModel.Add(SM);
                 }
                 connection.Close();
@@ -110,8 +110,8 @@ namespace ParkingSystem.Models
                 {
                     LocationModel SM = new LocationModel();
                     SM.District_ID = Convert.ToInt32(dt.Rows[i]["Dist_ID"].ToString());
-                    SM.District_Name = Convert.ToString(dt.Rows[i]["Dist_Name"].ToString());
-                    SM.State_Name = Convert.ToString(dt.Rows[i]["State_Name"].ToString());
+                    SM.District_Name = dt.Rows[i]["Dist_Name"].ToString();
+                    SM.State_Name = dt.Rows[i]["State_Name"].ToString();
                     // Convert.ToBoolean throws on a DBNull Status, while the string copy below it
                     // would give "".
                     SM.District_Status1 = Convert.ToBoolean(dt.Rows[i]["Status"]);

@@ -42,7 +42,7 @@ namespace ParkingSystem.Models
                 {
                     LocationModel SM = new LocationModel();
                     SM.State_ID = Convert.ToInt32(dt.Rows[i]["State_ID"].ToString());
-                    SM.State_Name = Convert.ToString(dt.Rows[i]["State_Name"].ToString());
+                    SM.State_Name = dt.Rows[i]["State_Name"].ToString();
                     SM.State_Status1 = Convert.ToBoolean(dt.Rows[i]["Status"]);
                     // The same Status column is kept as text, giving "True" or "False".
                     SM.State_Status = Convert.ToString(dt.Rows[i]["Status"]);

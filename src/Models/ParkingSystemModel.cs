@@ -46,7 +46,7 @@ namespace ParkingSystem.Models
                     // The value goes through ToString before conversion, so a DBNull Dist_ID
                     // becomes an empty string and Convert.ToInt32 throws FormatException.
                     aoj.District_ID = Convert.ToInt32(dt.Rows[i]["Dist_ID"].ToString());
-                    aoj.District_Name = Convert.ToString(dt.Rows[i]["Dist_Name"].ToString());
+                    aoj.District_Name = dt.Rows[i]["Dist_Name"].ToString();
                     getdistrict.Add(aoj);
                 }
                 conn.Close();
@@ -115,8 +115,8 @@ namespace ParkingSystem.Models
                 {
                     LocationModel aoj = new LocationModel();
                     aoj.City_ID = Convert.ToInt32(dt.Rows[i]["City_ID"].ToString());
-                    aoj.City_Name = Convert.ToString(dt.Rows[i]["City_Name"].ToString());
-                    aoj.District_Name = Convert.ToString(dt.Rows[i]["DistrictName"].ToString());
+                    aoj.City_Name = dt.Rows[i]["City_Name"].ToString();
+                    aoj.District_Name = dt.Rows[i]["DistrictName"].ToString();
                     // Status is read twice: as a bool for the form checkbox and as its text
                     // ("True"/"False") for display. A DBNull Status makes Convert.ToBoolean throw
                     // InvalidCastException.
@@ -226,7 +226,7 @@ namespace ParkingSystem.Models
                 {
                     LocationModel aoj = new LocationModel();
                     aoj.State_ID = Convert.ToInt32(dt.Rows[i]["State_ID"].ToString());
-                    aoj.State_Name = Convert.ToString(dt.Rows[i]["State_Name"].ToString());
+                    aoj.State_Name = dt.Rows[i]["State_Name"].ToString();
                     getStatelist.Add(aoj);
                 }
                 conn.Close();
@@ -250,7 +250,7 @@ namespace ParkingSystem.Models
                 {
                     LocationModel aoj = new LocationModel();
                     aoj.District_ID = Convert.ToInt32(dt.Rows[i]["Dist_ID"].ToString());
-                    aoj.District_Name = Convert.ToString(dt.Rows[i]["Dist_Name"].ToString());
+                    aoj.District_Name = dt.Rows[i]["Dist_Name"].ToString();
                     getdistrict.Add(aoj);
                 }
                 conn.Close();
@@ -274,7 +274,7 @@ namespace ParkingSystem.Models
                 {
                     LocationModel aoj = new LocationModel();
                     aoj.City_ID = Convert.ToInt32(dt.Rows[i]["City_ID"].ToString());
-                    aoj.City_Name = Convert.ToString(dt.Rows[i]["City_Name"].ToString());
+                    aoj.City_Name = dt.Rows[i]["City_Name"].ToString();
                     getCitylist.Add(aoj);
                 }
                 conn.Close();
@@ -300,7 +300,7 @@ namespace ParkingSystem.Models
                 {
                     LocationModel aoj = new LocationModel();
                     aoj.District_ID = Convert.ToInt32(dt.Rows[i]["Dist_ID"].ToString());
-                    aoj.District_Name = Convert.ToString(dt.Rows[i]["Dist_Name"].ToString());
+                    aoj.District_Name = dt.Rows[i]["Dist_Name"].ToString();
                     getdistrict.Add(aoj);
                 }
                 conn.Close();
@@ -325,7 +325,7 @@ namespace ParkingSystem.Models
                 {
                     LocationModel aoj = new LocationModel();
                     aoj.City_ID = Convert.ToInt32(dt.Rows[i]["City_ID"].ToString());
-                    aoj.City_Name = Convert.ToString(dt.Rows[i]["City_Name"].ToString());
+                    aoj.City_Name = dt.Rows[i]["City_Name"].ToString();
                     getCity.Add(aoj);
                 }
                 conn.Close();
@@ -390,10 +390,10 @@ namespace ParkingSystem.Models
                 {
                     LocationModel aoj = new LocationModel();
                     aoj.Area_ID = Convert.ToInt32(dt.Rows[i]["AreaID"].ToString());
-                    aoj.Address = Convert.ToString(dt.Rows[i]["AreaName"].ToString());
-                    aoj.City_Name = Convert.ToString(dt.Rows[i]["CityName"].ToString());
-                    aoj.District_Name = Convert.ToString(dt.Rows[i]["DistrictName"].ToString());
-                    aoj.State_Name = Convert.ToString(dt.Rows[i]["StateName"].ToString());
+                    aoj.Address = dt.Rows[i]["AreaName"].ToString();
+                    aoj.City_Name = dt.Rows[i]["CityName"].ToString();
+                    aoj.District_Name = dt.Rows[i]["DistrictName"].ToString();
+                    aoj.State_Name = dt.Rows[i]["StateName"].ToString();
                     // A DBNull Status throws InvalidCastException here, before the string copy on
                     // the next line is read.
                     aoj.Status1 = Convert.ToBoolean(dt.Rows[i]["Status"]);
