@@ -116,7 +116,6 @@ namespace ParkingSystem.Controllers
                 SiteID = Convert.ToInt32(Session["SiteID"]);
                 SiteName = Session["SiteName"].ToString();
                 Designation = Session["Designation"].ToString();
-                CustomerModel cm = new CustomerModel();
                 ModelState.Clear();
 
                 ViewBag.SitedeptList = BindSiteDetails();

@@ -260,7 +260,6 @@ namespace ParkingSystem.Controllers
         [HttpGet]
         public ActionResult Clear()
         {
-            DeviceModel Device = new DeviceModel();
             ModelState.Clear();
             return RedirectToAction("AddDevice");
 
@@ -289,7 +288,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    DeviceModel Device = new DeviceModel();
                     ModelState.Clear();
                     GetDeviceCount();
                     return View(ViewALLDevice());
@@ -305,7 +303,6 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
 
-                    DeviceModel Device = new DeviceModel();
                     ModelState.Clear();
                     GetDeviceCountManger(SiteID);
                     return View(ViewDevicesSuperVisor(SiteID));
@@ -320,7 +317,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    DeviceModel Device = new DeviceModel();
                     ModelState.Clear();
                     OperatorInformation(SiteID, UserId);
                     OperatorAllocateDevice(SiteID, UserId);
@@ -649,7 +645,6 @@ namespace ParkingSystem.Controllers
         /// </summary>
         public ActionResult ClearEdit()
         {
-            DeviceModel Device = new DeviceModel();
             ModelState.Clear();
             return RedirectToAction("ViewDevice");
         }
@@ -769,7 +764,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    DeviceModel Device = new DeviceModel();
                     ModelState.Clear();
 
                     ViewBag.SitedeptList = BindSiteDetailsByID(UserId);

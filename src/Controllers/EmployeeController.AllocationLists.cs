@@ -21,7 +21,6 @@ namespace ParkingSystem.Controllers
         public List<EmployeeModel> ViewUserAllocationSite(string Username)
         {
             List<EmployeeModel> ListView = new List<EmployeeModel>();
-            EmployeeModel Emodel = new EmployeeModel();
             using (SqlConnection con1 = new SqlConnection(strconnect))
             {
                 SqlCommand cmd = new SqlCommand("SP_ViewAssignEmployeeManager", con1);
@@ -57,7 +56,6 @@ namespace ParkingSystem.Controllers
         public List<EmployeeModel> ViewDeviceEmpAllocationManger(int Siteid)
         {
             List<EmployeeModel> ListView = new List<EmployeeModel>();
-            EmployeeModel Emodel = new EmployeeModel();
             using (SqlConnection con1 = new SqlConnection(strconnect))
             {
                 SqlCommand cmd = new SqlCommand("SP_ViewEmpDetailsByStatusManager", con1);
@@ -93,7 +91,6 @@ namespace ParkingSystem.Controllers
         public List<EmployeeModel> ViewDeviceAllocationList1(int Siteid)
         {
             List<EmployeeModel> ListView = new List<EmployeeModel>();
-            EmployeeModel Emodel = new EmployeeModel();
             using (SqlConnection con1 = new SqlConnection(strconnect))
             {
                 SqlCommand cmd = new SqlCommand("SP_ViewAllocationSiteDeviceUserManager", con1);
@@ -140,7 +137,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    EmployeeModel ulogin = new EmployeeModel();
 
                     ModelState.Clear();
                     ViewBag.SitedeptList1 = BindSiteDetailsByID(UserId);
@@ -175,7 +171,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    EmployeeModel ulogin = new EmployeeModel();
 
                     ModelState.Clear();
                     

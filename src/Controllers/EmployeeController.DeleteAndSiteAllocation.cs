@@ -106,8 +106,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    var device = new EmployeeModel();
-                    var device1 = new SiteModel();
                     ModelState.Clear();
                     GetEmployeeCount();
                     ViewBag.SitedeptList = BindSiteDetails();
@@ -120,8 +118,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    var device = new EmployeeModel();
-                    var device1 = new SiteModel();
                     ModelState.Clear();
                     GetEmployeeCountBySITEID(SiteID);
 
@@ -136,8 +132,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    var device = new EmployeeModel();
-                    var device1 = new SiteModel();
                     ModelState.Clear();
                     GetEmployeeCountBySITEID(SiteID);
 
@@ -157,7 +151,6 @@ namespace ParkingSystem.Controllers
         public List<EmployeeModel> ViewALLUserAllocation()
         {
             List<EmployeeModel> device = new List<EmployeeModel>();
-            var device1 = new EmployeeModel();
             using (SqlConnection Con = new SqlConnection(strconnect))
             {
 

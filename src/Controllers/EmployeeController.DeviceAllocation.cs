@@ -24,7 +24,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    var EmpModel = new EmployeeModel();
                     ModelState.Clear();
                     return View(ViewDeviceEmpAllocation());
                 }
@@ -35,7 +34,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    var EmpModel = new EmployeeModel();
                     ModelState.Clear();
 
                     ViewBag.SitedeptList1 = BindSiteDetailsByID(UserId);
@@ -48,7 +46,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    var EmpModel = new EmployeeModel();
                     ModelState.Clear();
 
                     return View(ViewDeviceEmpAllocationManger(SiteID));
@@ -95,7 +92,6 @@ namespace ParkingSystem.Controllers
         public List<EmployeeModel> ViewDeviceEmpAllocation()
         {
             var EmpModel = new List<EmployeeModel>();
-            var emp = new EmployeeModel();
             using (SqlConnection conn = new SqlConnection(strconnect))
             {
                 SqlCommand cmd = new SqlCommand("SP_ViewEmpDetailsByStatus", conn);
@@ -491,7 +487,6 @@ namespace ParkingSystem.Controllers
                     UserId = Convert.ToInt32(Session["UserID"]);
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
-                    var EmpModel = new EmployeeModel();
                     ModelState.Clear();
                     GetAllocatedCountAdmin();
                     return View(ViewDeviceAllocationList());
@@ -502,7 +497,6 @@ namespace ParkingSystem.Controllers
                     UserId = Convert.ToInt32(Session["UserID"]);
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
-                    var EmpModel = new EmployeeModel();
                     ModelState.Clear();
                     ViewBag.SitedeptList1 = BindSiteDetailsByID(UserId);
 
@@ -515,7 +509,6 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
                    SiteID = Convert.ToInt32(Session["SiteID"]);
-                    var EmpModel = new EmployeeModel();
                     ModelState.Clear();
 
                     GetAllocatedCountManger(SiteID);
@@ -536,7 +529,6 @@ namespace ParkingSystem.Controllers
         {
 
             var empmodel = new List<EmployeeModel>();
-            var emp = new EmployeeModel();
             using (SqlConnection conn = new SqlConnection(strconnect))
             {
                 SqlCommand cmd = new SqlCommand("SP_ViewAllocationSiteDeviceUser", conn);

@@ -169,7 +169,6 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
                     
-                    EmployeeModel employeeModel = new EmployeeModel();
                     GetEmployeeCountBySITEID(SiteID);
                     ViewBag.SitedeptList = BindSiteDetailsByID(UserId);
                     ViewBag.Emplist = ViewEmployeeByManger(SiteID);

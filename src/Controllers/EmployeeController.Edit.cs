@@ -323,19 +323,16 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
-                EmployeeModel Emp = new EmployeeModel();
                 ModelState.Clear();
                 return RedirectToAction("ViewEmployee");
             }
             else if ((Session["Designation"].ToString() == "Manager"))
             {
-                EmployeeModel Emp = new EmployeeModel();
                 ModelState.Clear();
                 return RedirectToAction("ViewEmployeeManager");
             }
             else if ((Session["Designation"].ToString() == "Supervisor"))
             {
-                EmployeeModel Emp = new EmployeeModel();
                 ModelState.Clear();
                 return RedirectToAction("ViewEmployeeManager");
             }

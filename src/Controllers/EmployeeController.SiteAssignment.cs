@@ -328,7 +328,6 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
 
-                    EmployeeModel list = new EmployeeModel();
                     ModelState.Clear();
                     ViewBag.SitedeptList = BindSiteDetails();
                     DeAssignEmployeeAll(UserId, Siteid);
@@ -340,7 +339,6 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
 
-                    EmployeeModel list = new EmployeeModel();
                     ModelState.Clear();
                     ViewBag.SitedeptList = BindSiteDetails();
                     DeAssignEmployeeAll(UserId, Siteid);

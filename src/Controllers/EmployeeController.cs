@@ -287,19 +287,16 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
-                EmployeeModel clear = new EmployeeModel();
                 ModelState.Clear();
                 return RedirectToAction("AddEmployee");
             }
             else if (Session["Designation"].ToString() == "Manager")
             {
-                EmployeeModel clear = new EmployeeModel();
                 ModelState.Clear();
                 return RedirectToAction("AddEmployee");
             }
             else if (Session["Designation"].ToString() == "Supervisor")
             {
-                EmployeeModel clear = new EmployeeModel();
                 ModelState.Clear();
                 return RedirectToAction("AddEmployee");
             }
@@ -321,7 +318,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    EmployeeModel clear = new EmployeeModel();
                     ModelState.Clear();
                     GetEmployeeCount();
                     return View(ViewALLEmployee());
@@ -333,7 +329,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation1 = Session["Designation"].ToString();
-                    EmployeeModel clear = new EmployeeModel();
                     ModelState.Clear();
                     GetEmployeeCountBySITEID(SiteID);
                     return View(ViewEmployeeByManger1(SiteID));

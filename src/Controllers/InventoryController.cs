@@ -238,7 +238,6 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager")
             {
-                InventoryModel o = new InventoryModel();
                 ModelState.Clear();
                 return RedirectToAction("ViewInventory");
             }
@@ -253,7 +252,6 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager")
             {
-                DistributionModel o = new DistributionModel();
                 ModelState.Clear();
                 return RedirectToAction("ViewInventory");
             }

@@ -55,7 +55,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    Penlaty penlaty1 = new Penlaty();
                     ModelState.Clear();
                     return View(ViewALLPenalty());
                 }
@@ -66,7 +65,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    Penlaty penlaty1 = new Penlaty();
                     ModelState.Clear();
                     ViewBag.SitedeptList1 = BindSiteDetailsByID(UserId);
                     return View(ViewPenaltyManager(SiteID));
@@ -313,7 +311,6 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager")
             {
-                Penlaty Penlaty1 = new Penlaty();
                 ModelState.Clear();
                 return RedirectToAction("ViewPenalty");
             }
@@ -543,7 +540,6 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager")
             {
-                Penlaty Penlaty1 = new Penlaty();
                 ModelState.Clear();
                 return RedirectToAction("ViewPenalty");
             }
@@ -559,7 +555,6 @@ namespace ParkingSystem.Controllers
         public ActionResult DeletePenalty(int id)
         {
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
-            Penlaty Penlaty1 = new Penlaty();
             try
             {
                 if (Session["Designation"].ToString() == "Admin" || Session["Designation"].ToString() == "Manager")

@@ -58,7 +58,6 @@ namespace ParkingSystem.Controllers
                     UserId = Convert.ToInt32(Session["UserID"]);
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
-                    PersonalPassModel model = new PersonalPassModel();
                     // Clearing ModelState stops values posted earlier from refilling the form
                     // fields.
                     ModelState.Clear();
@@ -73,7 +72,6 @@ namespace ParkingSystem.Controllers
                     UserId = Convert.ToInt32(Session["UserID"]);
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
-                    PersonalPassModel model = new PersonalPassModel();
                     ModelState.Clear();
                     ViewBag.VehicleTypeList = BindVehiclesTypes();
                     return View();
@@ -130,7 +128,6 @@ namespace ParkingSystem.Controllers
                     UserId = Convert.ToInt32(Session["UserID"]);
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
-                    PersonalPassModel model = new PersonalPassModel();
                     ModelState.Clear();
                     ViewBag.VehicleTypeList = BindVehiclesTypes();
                     return View();
@@ -141,7 +138,6 @@ namespace ParkingSystem.Controllers
                     UserId = Convert.ToInt32(Session["UserID"]);
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
-                    PersonalPassModel model = new PersonalPassModel();
                     ModelState.Clear();
                     ViewBag.VehicleTypeList = BindVehiclesTypes();
                     return View();

@@ -361,13 +361,11 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
-                var usr = new Rate();
                 ModelState.Clear();
                 return RedirectToAction("ViewRate");
             }
             else if (Session["Designation"].ToString() == "Manager")
             {
-                var usr = new Rate();
                 ModelState.Clear();
                 return RedirectToAction("ViewRate");
             }else{
@@ -387,7 +385,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    var usr = new Rate();
                     ModelState.Clear();
                     return View(ViewALLRate());
                 }
@@ -398,7 +395,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    var usr = new Rate();
                     ModelState.Clear();
                     ViewBag.SitedeptList1 = BindSiteDetailsByID(UserId);
                     return View(ViewRateManager(SiteID));
@@ -854,13 +850,11 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
-                var usr = new Rate();
                 ModelState.Clear();
                 return RedirectToAction("ViewRate");
             }
             else if (Session["Designation"].ToString() == "Manager")
             {
-                var usr = new Rate();
                 ModelState.Clear();
                 return RedirectToAction("ViewRate");
             }

@@ -80,7 +80,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    ReceiptNumber receive = new ReceiptNumber();
                     // Clearing ModelState makes the view render from the freshly loaded list and
                     // not from values posted earlier.
                     ModelState.Clear();
@@ -94,7 +93,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    ReceiptNumber receive = new ReceiptNumber();
                     ModelState.Clear();
                     // ViewReceiptNumberManager reads the UserId field rather than its argument, so
                     // the field assignment above must come before this call.

@@ -52,7 +52,6 @@ namespace ParkingSystem.Controllers
                 UserId = Convert.ToInt32(Session["UserID"]);
                 SiteID = Convert.ToInt32(Session["SiteID"]);
                 SiteName = Session["SiteName"].ToString();
-                var _modelMain = new SalePenlaty();
                 ModelState.Clear();
                  return View();
             }
@@ -70,7 +69,6 @@ namespace ParkingSystem.Controllers
                 UserId = Convert.ToInt32(Session["UserID"]);
                 SiteID = Convert.ToInt32(Session["SiteID"]);
                 SiteName = Session["SiteName"].ToString();
-                var _modelMain = new SalePenlaty();
                 ModelState.Clear();
                 // The view reads this list from ViewBag. It is rebuilt from the database on every
                 // request.

@@ -55,7 +55,6 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
 
-                    var ModelPass = new PassModel();
                     ModelState.Clear();
                     return View(ViewALLPass());
                 }
@@ -67,7 +66,6 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
 
-                    var ModelPass = new PassModel();
                     ModelState.Clear();
                     ViewBag.SitedeptList1 = BindSiteDetailsByID(UserId);
                     return View(ViewPassManager(SiteID));
@@ -396,7 +394,6 @@ namespace ParkingSystem.Controllers
 
             if ((Session["Designation"].ToString() == "Admin") || (Session["Designation"].ToString() == "Manager"))
             {
-                var ModelPass = new PassModel();
                 ModelState.Clear();
                 return RedirectToAction("ViewPass");
             }
@@ -639,7 +636,6 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if ((Session["Designation"].ToString() == "Admin") || (Session["Designation"].ToString() == "Manager"))
             {
-                var ModelPass = new PassModel();
                 ModelState.Clear();
                 return RedirectToAction("ViewPass");
             }
@@ -654,7 +650,6 @@ namespace ParkingSystem.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult DeletePass(int id)
         {
-            var ModelPass = new PassModel();
 
             try
             {

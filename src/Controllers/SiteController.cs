@@ -192,7 +192,6 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
 
-                    SiteModel model = new SiteModel();
                     ModelState.Clear();
 
                     GetSiteCount();
@@ -552,13 +551,11 @@ namespace ParkingSystem.Controllers
         [HttpGet]
         public ActionResult Clear()
         {
-            SiteModel Site = new SiteModel();
             ModelState.Clear();
             return RedirectToAction("AddSite");
         }
         public ActionResult ClearEdit()
         {
-            SiteModel Site = new SiteModel();
             ModelState.Clear();
             return RedirectToAction("ViewSite");
         }
@@ -658,7 +655,6 @@ namespace ParkingSystem.Controllers
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
 
-                    SiteModel model = new SiteModel();
                     ModelState.Clear();
 
                     GetSiteCountMangeer(UserId);

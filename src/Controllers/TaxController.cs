@@ -51,7 +51,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    TaxModel Tax = new TaxModel();
 
                     ModelState.Clear();
                     return View();
@@ -136,7 +135,6 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
-                TaxModel Tax = new TaxModel();
                 ModelState.Clear();
                 return RedirectToAction("ViewTax");
             }
@@ -249,7 +247,6 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == "Admin")
             {
-                TaxModel Tax = new TaxModel();
                 ModelState.Clear();
                 return RedirectToAction("ViewTax");
             }
@@ -260,7 +257,6 @@ namespace ParkingSystem.Controllers
         public ActionResult DeleteTax(int id)
         {
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
-            TaxModel Tax = new TaxModel();
             try
             {
                 if (Session["Designation"].ToString() == "Admin")
@@ -331,7 +327,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    TaxModel Tax = new TaxModel();
                     ModelState.Clear();
                     return View(ViewALLTax());
                 }

@@ -254,7 +254,6 @@ namespace ParkingSystem.Controllers
         [HttpGet]
         public ActionResult Clear()
         {
-            UserLogInModel login = new UserLogInModel();
             ModelState.Clear();
             return RedirectToAction("LogIn");
         }
@@ -616,7 +615,6 @@ namespace ParkingSystem.Controllers
 
         public void clearChange()
         {
-            ChangePasswordModel Changepassword = new ChangePasswordModel();
             ModelState.Clear();
         }
     }

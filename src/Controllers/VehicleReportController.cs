@@ -596,7 +596,6 @@ namespace ParkingSystem.Controllers
         }
         public ActionResult ClearVehicleReport()
         {
-            VehicleReport vm = new VehicleReport();
             ModelState.Clear();
             return RedirectToAction("ViewVehicleReport");
         }

@@ -49,7 +49,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    VehicleType VehicleType = new VehicleType();
                     ModelState.Clear();
                     return View(ViewALLVehicleType());
                 }
@@ -61,7 +60,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    VehicleType VehicleType = new VehicleType();
                     ModelState.Clear();
                     return View(ViewALLVehicleType());
                 }
@@ -118,7 +116,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    VehicleType VehicleType = new VehicleType();
                     ModelState.Clear();
                     return View();
                 }
@@ -130,7 +127,6 @@ namespace ParkingSystem.Controllers
                     SiteID = Convert.ToInt32(Session["SiteID"]);
                     SiteName = Session["SiteName"].ToString();
                     Designation = Session["Designation"].ToString();
-                    VehicleType VehicleType = new VehicleType();
                     ModelState.Clear();
                     return View();
                 }
@@ -289,7 +285,6 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == ("Admin") || Session["Designation"].ToString() == ("Manager"))
             {
-                VehicleType VehicleType = new VehicleType();
                 ModelState.Clear();
                 return RedirectToAction("ViewVehicleType");
             }
@@ -439,7 +434,6 @@ namespace ParkingSystem.Controllers
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
             if (Session["Designation"].ToString() == ("Admin") || Session["Designation"].ToString() == ("Manager"))
             {
-                VehicleType VehicleType = new VehicleType();
                 ModelState.Clear();
                 return RedirectToAction("ViewVehicleType");
             }
@@ -456,7 +450,6 @@ namespace ParkingSystem.Controllers
         public ActionResult DeleteVehicleType(int id)
         {
             if (Session["Designation"] == null) return RedirectToAction("LogIn", "UserLogin");
-            VehicleType products = new VehicleType();
             try
             {
                 if (Session["Designation"].ToString() == ("Admin") || Session["Designation"].ToString() == ("Manager"))
