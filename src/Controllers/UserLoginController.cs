@@ -337,8 +337,6 @@ namespace ParkingSystem.Controllers
                         var ToEmail = ForgetPass.Email;
                         var ToUserName = ForgetPass.UserName;
                         var Designation= ForgetPass.Designation;
-                        var DevEmail1 = DevEmail;
-                        var DevPassword1 = DevPassword;
                         SmtpClient client = new SmtpClient();
                         MailMessage mailMessage = new MailMessage();
                         MailAddress fromAddress = new MailAddress(DevEmail);
@@ -361,7 +359,7 @@ namespace ParkingSystem.Controllers
                         msg += "<br /><br />Thanks & Regards.";
                         mailMessage.Body = msg;
                         client.DeliveryMethod = SmtpDeliveryMethod.Network;
-                        client.Credentials = new NetworkCredential(DevEmail1, DevPassword1);
+                        client.Credentials = new NetworkCredential(DevEmail, DevPassword);
                         try
                         {
                             client.Send(mailMessage);
